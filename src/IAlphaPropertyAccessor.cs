@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IAlphaPropertyAccessor
+{
+    float alpha { get; set; }
+    Component alphaComponent { get; }
+}

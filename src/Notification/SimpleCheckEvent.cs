@@ -1,0 +1,12 @@
+namespace Notification
+{
+    public enum SimpleCheckEvent
+    {
+        // the available theme applied in Schedule
+        UnseenBackdropChange,
+        UnseenCardFaceChange,
+        UnseenCardBackChange,
+
+        UnseenThemeChange
+    }
+}
