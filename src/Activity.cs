@@ -53,6 +53,7 @@ public class Activity
     private static void OnConfigLoaded(string configName, string configContent)
     {
         Debug.Log("OnConfigLoaded: " + configName);
+        if (configName != CONFIG_NAME) return;
         configJson = JSON.Parse(configContent);
         if (configJson != null)
         {

@@ -153,7 +153,7 @@ public class DialogGameResultController : DialogController
         _textMove.text = string.Format("{0}", move);
         // Minutes are not wrapped into hours. For example, 3725 s shows as "62:05".
         _textTime.text = string.Format("{0:D2}:{1:D2}", timeSecs / 60, timeSecs % 60);
-        if (scoringMethod == ScoringMethod.Standard)
+        if (scoringMethod == ScoringMethod.STANDARD)
         {
             _textScore.text = string.Format("{0}", score);
         }
@@ -171,7 +171,7 @@ public class DialogGameResultController : DialogController
         {
             bestScore = Prefs.Instance.GetInt(Prefs.GetBestScoreKey(scoringMethod));
         }
-        if (scoringMethod == ScoringMethod.Standard)
+        if (scoringMethod == ScoringMethod.STANDARD)
         {
             _textBestScore.text = string.Format("{0}", bestScore);
         }

@@ -123,7 +123,7 @@ public class Game : MonoBehaviour
         {
             // Host setup, resources and configs run only for the first instance; the view wiring
             // below runs for every instance.
-            AppUtils.SendHostMessage(4400);
+            AppUtils.SendHostMessage(4400, 0, 0);
             ResourceController.GetInstance();
             LoadAllConfigs();
             sInstance = this;
@@ -567,7 +567,7 @@ public class Game : MonoBehaviour
                         GameObject asset = DialogManager.Instance.LoadDialog("DialogUseMagic");
                         DialogUseMagicController scene = DialogManager.Instance.ShowDialog(asset) as DialogUseMagicController;
                         scene.game = this;
-                        scene.type = (magicStickCount > 0) ? DialogUseMagicController.Type.UseMagicStick : DialogUseMagicController.Type.UseMagicStickWatchVideo;
+                        scene.type = (magicStickCount > 0) ? DialogUseMagicController.Type.UserClickUsable : DialogUseMagicController.Type.UserClickVideoUsable;
                         scene.stickCount = magicStickCount;
                         AppUtils.Upload101WithTab("solitaire_magic_click", string.Empty, StatCode.GetTab(mode, scoringMethod, mLastInitGameData.drawCount));
                     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DragonBones;
 using UnityEngine.EventSystems;
-using ENUtils;
 
 /// <summary>
 /// Drives one game round: it keeps the card model in mCards, keeps one GameObject per card id, and

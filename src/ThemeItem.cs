@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ScrollPicker;
+using static ScrollPicker;
 using UnityEngine.Serialization;
 /// <summary>
 /// The main theme version of StoreItem for a scroll picker; it has no win-unlock and no lock image,
