@@ -22,7 +22,8 @@ public class DialogScrollTextController : DialogController
     }
 
     /// <summary>
-    /// The callbacks dismiss the dialog themselves, so it is dismissed here only when none is set.
+    /// The callback runs before Dismiss; a callback that dismisses too is harmless, since only the
+    /// first Dismiss counts.
     /// </summary>
     public void OnClickButtonLeft()
     {
@@ -30,10 +31,7 @@ public class DialogScrollTextController : DialogController
         {
             leftCallback();
         }
-        else
-        {
-            Dismiss();
-        }
+        Dismiss();
     }
 
     public void OnClickButtonRight()
@@ -42,9 +40,6 @@ public class DialogScrollTextController : DialogController
         {
             rightCallback();
         }
-        else
-        {
-            Dismiss();
-        }
+        Dismiss();
     }
 }

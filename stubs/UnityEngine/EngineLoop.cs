@@ -98,6 +98,7 @@ namespace UnityEngine
                 sMessages.Clear();
             }
             Time.Reset();
+            Debug.logger.logEnabled = true;
             SceneManagement.SceneManager.Clear();
             Collider2D.Clear();
             Resources.Clear();

@@ -15,6 +15,7 @@ namespace UnityEngine
 
         public bool hasChanged = true;
 
+        /// Takes the place of old (the plain Transform a RectTransform replaces) in the hierarchy.
         internal void TakeOver(Transform old)
         {
             mParent = old.mParent;
