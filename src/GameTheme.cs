@@ -216,9 +216,9 @@ public class GameTheme : Observable{
 		}
 		
 		/// <summary>
-		/// This is not Unity's OnDestroy name, so Unity does not call it by itself.
+		/// Unity calls OnDestroy, so a destroyed child stops observing the theme.
 		/// </summary>
-		public virtual void Destory()
+		public virtual void OnDestroy()
 		{
 			GameTheme.instance.DeleteObserver(this);
 		}

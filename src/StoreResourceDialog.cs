@@ -290,11 +290,13 @@ public class StoreResourceDialog : DialogController {
 		if (AppUtils.IsNetworkConnected ()) {
 
 			GameObject prefab = DialogManager.Instance.LoadDialog ("DialogDownloadProgress");
-			// When the download finishes the theme is applied and every panel copy of the item
-			// checks the file again.
+			// When the download succeeds the theme is applied and every panel copy of the item
+			// checks the file again; a failed download leaves the theme as it was.
 			var controller = new WeakReference( DialogManager.Instance.ShowDialog  (prefab) as DialogDownloadProgressController); 
 			(controller.Target as DialogDownloadProgressController).themeBean = bean;
 			(controller.Target as DialogDownloadProgressController).onTaskComplete = (dialogController, task) => {
+					if (!AssetBundleUtils.CheckIfAssetDownloaded (bean))
+						return;
 					OnToggleResourceOption (bean, true, null);
 					CheckItemResrouceOfId(bean.id, itemsAll);
 					CheckItemResrouceOfId(bean.id, itemsHot);
