@@ -146,6 +146,12 @@ namespace UnityEngine
 
         /// UTF-8 text without a byte order mark.
         public string text { get { return new UTF8Encoding(false).GetString(mBytes).TrimStart('\uFEFF'); } }
+
+        /// As Unity does, a text asset prints as its text.
+        public override string ToString()
+        {
+            return text;
+        }
     }
 
     public class Texture : Object
