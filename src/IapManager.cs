@@ -183,12 +183,12 @@ public class IapManager : MonoBehaviour
                     bool isPurchase = (msg.arg2 == 0 ? false : true);
                     Debug.Log("Received an message : MSG_IAP_NOTIFY_PURCHASE_TO_UNITY -> skuId = " + skuId + " isPurchase ? " + isPurchase);
                     // Negative ids name string SKUs carried in extra. The array is not touched,
-                    // and the registered handler runs if there is one. The analytics upload
-                    // happens whether or not a handler exists or the purchase succeeded.
+                    // and the registered handler runs only for a successful purchase. The analytics
+                    // upload happens whether or not a handler exists or the purchase succeeded.
                     if (skuId < 0)
                     {
                         string id = msg.extra;
-                        if (mPurchaseDelg.ContainsKey(id))
+                        if (isPurchase && mPurchaseDelg.ContainsKey(id))
                         {
                             mPurchaseDelg[id](id);
                         }

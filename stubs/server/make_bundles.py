@@ -98,7 +98,7 @@ def main():
         "game_menu": {"prefab_name": "ActivityMenuPromotion", "precheck": {"function": "SkuNotBought", "params": {"skuids": [SKU]}}},
         "video_chest_on_win": {"prefab_name": "ActivityChestTag", "coin_times": 2,
                                "precheck": {"function": "AlwaysTrue", "params": {}}}})
-    write_json("version.json", {"version_number": 1, "version_name": "1.0.0", "url": BASE,
+    write_json("version.json", {"version_number": 100, "version_name": "1.0.0", "url": BASE,
                                 "detail": "Version 1.0.0\n- Holiday pack\n- Bug fixes"})
 
 
