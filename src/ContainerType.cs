@@ -4,7 +4,6 @@
 public enum ContainerType
 {
     DECK = 0,
-    STOCK = 0,
     FOUNDATION = 1,
     TABLEAU = 2
 }

@@ -1201,7 +1201,7 @@ public class Game : MonoBehaviour
                 int delta = 0;
                 if (toPosition.containerType == ContainerType.FOUNDATION)
                 {
-                    if (fromPosition.containerType == ContainerType.STOCK)
+                    if (fromPosition.containerType == ContainerType.DECK)
                     {
                         delta = 150;
                     }
@@ -1212,7 +1212,7 @@ public class Game : MonoBehaviour
                 }
                 else if (toPosition.containerType == ContainerType.TABLEAU)
                 {
-                    if (fromPosition.containerType == ContainerType.STOCK)
+                    if (fromPosition.containerType == ContainerType.DECK)
                     {
                         delta = 50;
                     }
@@ -1263,7 +1263,7 @@ public class Game : MonoBehaviour
         {
             case ScoringMethod.STANDARD:
                 int delta = 0;
-                if (fromPosition.containerType == ContainerType.STOCK)
+                if (fromPosition.containerType == ContainerType.DECK)
                 {
                     // Magic-stick moves score a tenth of a manual foundation move (15 from stock,
                     // 10 from tableau), so wand use earns less than playing out.

@@ -36,7 +36,7 @@ public class NumberedBasicGameData : BasicGameData
         
         // Set tableau
         List<CardModel>[] tableau = cards[(int)ContainerType.TABLEAU];
-        List<CardModel>[] stock = cards[(int)ContainerType.STOCK];
+        List<CardModel>[] stock = cards[(int)ContainerType.DECK];
         for (int i = 0; i < 7; i++)
         {
             // Column i gets i + 1 cards, so 28 go to the tableau and the remaining 24 to the

@@ -40,7 +40,7 @@ public class PresetTableauCardsGameData : BasicGameData
 
         // Set tableau
         List<CardModel>[] tableau = cards[(int)ContainerType.TABLEAU];
-        List<CardModel>[] stock = cards[(int)ContainerType.STOCK];
+        List<CardModel>[] stock = cards[(int)ContainerType.DECK];
         int idxOpenSquare = -1, idxCloseSquare = -1;
         for (int i = 0; i < 7; i++)
         {

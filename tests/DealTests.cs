@@ -29,8 +29,8 @@ public class DealTests
             Assert.True(tableau[i][i].frontIsShown);
             Assert.All(tableau[i].Take(i), card => Assert.False(card.frontIsShown));
         }
-        Assert.Equal(24, data[ContainerType.STOCK][0].Count);
-        List<int> all = tableau.SelectMany(col => col).Concat(data[ContainerType.STOCK][0]).Select(card => card.id).ToList();
+        Assert.Equal(24, data[ContainerType.DECK][0].Count);
+        List<int> all = tableau.SelectMany(col => col).Concat(data[ContainerType.DECK][0]).Select(card => card.id).ToList();
         Assert.Equal(Enumerable.Range(0, 52), all.OrderBy(id => id));
     }
 
