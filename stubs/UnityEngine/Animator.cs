@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         /// Stand-in extra: one animation state. When length seconds have played, endEvent (a method name) is sent
         /// with SendMessage and the animator moves on to next (next == name loops; none stays at the end).
+        /// interactable, when 0 or 1, is what the state's clip sets on the object's Selectables (-1: untouched).
         [Serializable]
         public class State
         {
@@ -16,6 +17,7 @@ namespace UnityEngine
             public float length;
             public string endEvent;
             public string next;
+            public int interactable = -1;
         }
 
         /// Stand-in extra: the states; the first is the default state, entered when the object is activated.
@@ -63,6 +65,13 @@ namespace UnityEngine
             mCurrent = state;
             mTime = time;
             mEnded = false;
+            if (state.interactable >= 0)
+            {
+                foreach (UI.Selectable selectable in gameObject.GetComponents<UI.Selectable>())
+                {
+                    selectable.interactable = state.interactable == 1;
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

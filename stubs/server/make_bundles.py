@@ -15,6 +15,7 @@ FONT_CONFIG = {
     "NavigationBar": {"color": "FFFFFF", "gradient": "", "shadow": "", "font": FONT, "fontSize": 28},
 }
 SKU = "com.solitaire.holiday_pack"
+VALID_UNTIL = "2030-12-31 23:59:59"
 
 
 def write_zip(path, entries):
@@ -53,17 +54,25 @@ def buy_button(name, path, label, when_bought):
         {"UnityEngine.UI.Image": {}},
         {"UnityEngine.UI.Button": {"onClick": [{"target": path, "component": "OnClickCallback", "method": "OnClickIap"}]}},
         {"OnClickCallback": {"parameters": [{"name": "skuid", "value": SKU}, {"name": "rewards", "value": rewards}]}},
-        {"DoActionOn": {"events": ["NotSkuNotBought"], "eventsParams": [json.dumps({"skuids": [SKU]})], "actions": [when_bought]}}],
+        {"DoActionOn": {"events": ["NotSkuNotBought"], "eventsParams": [json.dumps({"skuids": [SKU]})], "actions": [when_bought]}},
+        {"Upload101On": {"events": ["OnStart", "OnClicked"], "statistics": [stat("solitaire_eventgift_show"), stat("solitaire_pay_click")]}}],
         "children": [text("Text", label)]}
+
+
+def stat(operation_code):
+    """Upload101On statistics entry: entrance "2" (opened from a custom scene), tab the sku."""
+    return {"operationCode": operation_code, "statisticsObject": "", "entrance": "2", "tab": SKU}
 
 
 def activity_bundle():
     dismiss = {"onClick": [{"target": "", "component": "DialogController", "method": "Dismiss"}]}
     close = {"name": "ButtonClose", "rect": {"sizeDelta": [80, 80]}, "components": [{"UnityEngine.UI.Button": dismiss}]}
+    countdown = text("TextCountDown", "")
+    countdown["components"].append({"TextCountDownControl": {"text": "TextCountDown", "endDateString": VALID_UNTIL}})
     summary = {"name": "ActivitySummary", "rect": {"anchorMin": [0, 0], "anchorMax": [1, 1], "sizeDelta": [0, 0]},
                "components": [{"DialogController": {}}],
                "children": [text("Text", "Holiday Pack: 5000 coins and a card back"),
-                            buy_button("ButtonBuy", "ButtonBuy", "Buy", "DeactivateButton"), close]}
+                            buy_button("ButtonBuy", "ButtonBuy", "Buy", "DeactivateButton"), close, countdown]}
     promotion = buy_button("ActivityMenuPromotion", "", "Holiday Pack", "DestroyGameObject")
     chest_tag = {"name": "ActivityChestTag", "rect": {"sizeDelta": [200, 60]}, "children": [text("Text", "COINS x2")]}
     return [("Assets/Activity/%s.prefab" % p["name"], json.dumps(p, indent=1)) for p in (summary, promotion, chest_tag)]
@@ -92,7 +101,7 @@ def main():
     with open(bundle, "rb") as f:
         md5 = hashlib.md5(f.read()).hexdigest()
     write_json("activity.json", {
-        "valid_since": "2026-01-01 00:00:00", "valid_until": "2030-12-31 23:59:59",
+        "valid_since": "2026-01-01 00:00:00", "valid_until": VALID_UNTIL,
         "asset_bundle": {"file_name": "activity.bundle", "url": BASE + "activity/activity.bundle", "md5": md5},
         "summary": {"prefab_name": "ActivitySummary"},
         "game_menu": {"prefab_name": "ActivityMenuPromotion", "precheck": {"function": "SkuNotBought", "params": {"skuids": [SKU]}}},
