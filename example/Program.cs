@@ -1,6 +1,6 @@
 // The start: boots the game headless and plays it from typed lines on stdin.
 //   dotnet example/bin/Debug/net10.0/Example.dll --data <folder>
-//   click <path> | drag <path> <path> | wait <seconds> | look [path] | quit
+//   click <path> | drag <path> <path> | wait <seconds> | look [path] | host <what> <arg1> <arg2> [extra] | quit
 // Paths go from a root ("Canvas/MenuBarBottom/ButtonUndo"); cards are "card:QH", "card:10S", "card:AD".
 using System;
 using System.Globalization;
@@ -51,13 +51,21 @@ public static class Program
                     EngineLoop.Run(seconds);
                 }
                 break;
+            case "host":
+                // What the Android app would send: host <what> <arg1> <arg2> [extra].
+                if (words.Length >= 4)
+                {
+                    AndroidHost.Host.Send(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), words.Length > 4 ? string.Join(" ", words, 4, words.Length - 4) : string.Empty);
+                }
+                EngineLoop.Run(0.25f);
+                break;
             case "look":
                 Console.Write(Start.Look(words.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : null));
                 break;
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click <path> | drag <path> <path> | wait <seconds> | look [path] | quit");
+                Console.WriteLine("commands: click <path> | drag <path> <path> | wait <seconds> | look [path] | host <what> <arg1> <arg2> [extra] | quit");
                 break;
         }
         return true;

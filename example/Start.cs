@@ -25,7 +25,8 @@ public static class Start
         EngineLoop.Step();
     }
 
-    /// An active object by path from a root ("Canvas/MenuBarBottom/ButtonUndo"), or a card by its code
+    /// An active object by path from a root ("Canvas/MenuBarBottom/ButtonUndo", "A/Cell#2" for the second
+    /// of several Cells), or a card by its code
     /// ("card:QH", "card:10S", "card:AD"); null when there is none.
     public static GameObject Find(string path)
     {
@@ -37,6 +38,24 @@ public static class Start
                 if (Code(card.data) == code)
                 {
                     return card.gameObject;
+                }
+            }
+            return null;
+        }
+        // "A/B/Cell#3": the third active child named Cell under A/B, for copies of one name.
+        int hash = path.LastIndexOf('#');
+        int slash = path.LastIndexOf('/');
+        if (hash > slash + 1 && slash > 0)
+        {
+            GameObject parent = GameObject.Find("/" + path.Substring(0, slash));
+            string name = path.Substring(slash + 1, hash - slash - 1);
+            int n = int.Parse(path.Substring(hash + 1));
+            for (int i = 0; parent != null && i < parent.transform.childCount; i++)
+            {
+                GameObject child = parent.transform.GetChild(i).gameObject;
+                if (child.name == name && child.activeInHierarchy && --n == 0)
+                {
+                    return child;
                 }
             }
             return null;

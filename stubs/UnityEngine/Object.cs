@@ -155,14 +155,15 @@ namespace UnityEngine
             go.layer = source.layer;
             go.mActiveSelf = source.mActiveSelf;
             Transform st = source.transform;
-            if (st is RectTransform srt)
-            {
-                go.UseRectTransform().CopyRect(srt);
-            }
-            Transform t = go.transform;
+            Transform t = st is RectTransform ? go.UseRectTransform() : go.transform;
             t.localPosition = st.localPosition;
             t.localRotation = st.localRotation;
             t.localScale = st.localScale;
+            if (st is RectTransform srt)
+            {
+                // After localPosition: the clone is not parented yet, so its anchoredPosition is copied.
+                ((RectTransform)t).CopyRect(srt);
+            }
             map[source] = go;
             map[st] = t;
             foreach (Component c in source.mComponents)

@@ -6,7 +6,8 @@
 //     "active": true, "tag": "PokerCard", "layer": 0,         defaults: true, "Untagged", 0
 //     "position": [x, y, z], "rotation": [x, y, z] (euler degrees), "scale": [x, y, z]   local values
 //     "rect": { "anchorMin": [0, 0], "anchorMax": [1, 1], "anchoredPosition": [0, 0],
-//               "sizeDelta": [100, 100], "pivot": [0.5, 0.5] }  makes the transform a RectTransform
+//               "sizeDelta": [100, 100], "pivot": [0.5, 0.5] }  makes the transform a RectTransform;
+//               a "position" given beside it sets anchoredPosition (in the parent's rect as loaded)
 //     "components": [ { "CardController": { "member": value, ... } }, { "BoxCollider2D": { "size": [2, 3] } } ],
 //     "children": [ { ...same form... } ]
 //   }
@@ -64,10 +65,16 @@ namespace UnityEngine
             go.layer = e.TryGetProperty("layer", out v) ? v.GetInt32() : 0;
             if (e.TryGetProperty("rect", out v))
             {
-                pending.Add(new KeyValuePair<object, JsonElement>(go.UseRectTransform(), v));
+                // Before "position": anchors keep anchoredPosition (0 unless given), and a position sets it.
+                RectTransform rt = go.UseRectTransform();
+                rt.anchoredPosition = Vector2.zero;
+                SetMembers(rt, v, null);
             }
             Transform t = go.transform;
-            t.localPosition = e.TryGetProperty("position", out v) ? (Vector3)Convert(v, typeof(Vector3), null) : Vector3.zero;
+            if (e.TryGetProperty("position", out v))
+            {
+                t.localPosition = (Vector3)Convert(v, typeof(Vector3), null);
+            }
             t.localRotation = e.TryGetProperty("rotation", out v) ? Quaternion.Euler((Vector3)Convert(v, typeof(Vector3), null)) : Quaternion.identity;
             t.localScale = e.TryGetProperty("scale", out v) ? (Vector3)Convert(v, typeof(Vector3), null) : Vector3.one;
             if (e.TryGetProperty("components", out v))

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world position / rotation / scale) and
-// RectTransform (anchors, offsets and size as plain values; rect computed from them and the parent rect).
+// RectTransform (anchors, offsets and size as plain values; rect and local position computed from them and the
+// parent rect).
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +29,7 @@ namespace UnityEngine
             {
                 mParent.mChildren[mParent.mChildren.IndexOf(old)] = this;
             }
-            mLocalPosition = old.mLocalPosition;
+            localPosition = old.mLocalPosition;
             mLocalRotation = old.mLocalRotation;
             mLocalScale = old.mLocalScale;
         }
@@ -128,8 +129,19 @@ namespace UnityEngine
 
         public Vector3 localPosition
         {
-            get { return mLocalPosition; }
-            set { mLocalPosition = value; hasChanged = true; }
+            get { return LocalPosition(); }
+            set { SetLocalPosition(value); hasChanged = true; }
+        }
+
+        /// A RectTransform works its local position out from its anchors.
+        internal virtual Vector3 LocalPosition()
+        {
+            return mLocalPosition;
+        }
+
+        internal virtual void SetLocalPosition(Vector3 value)
+        {
+            mLocalPosition = value;
         }
 
         public Quaternion localRotation
@@ -142,7 +154,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return mParent == null ? mLocalPosition : mParent.TransformPoint(mLocalPosition); }
+            get { return mParent == null ? localPosition : mParent.TransformPoint(localPosition); }
             set { localPosition = mParent == null ? value : mParent.InverseTransformPoint(value); }
         }
 
@@ -159,14 +171,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            Vector3 p = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, point);
+            Vector3 p = localPosition + mLocalRotation * Vector3.Scale(mLocalScale, point);
             return mParent == null ? p : mParent.TransformPoint(p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = mParent == null ? point : mParent.InverseTransformPoint(point);
-            p = Quaternion.Inverse(mLocalRotation) * (p - mLocalPosition);
+            p = Quaternion.Inverse(mLocalRotation) * (p - localPosition);
             return new Vector3(Div(p.x, mLocalScale.x), Div(p.y, mLocalScale.y), Div(p.z, mLocalScale.z));
         }
 
@@ -181,21 +193,56 @@ namespace UnityEngine
         }
     }
 
+    /// The local position (x, y) is the anchor reference point in the parent's rect plus anchoredPosition:
+    /// setting anchors, pivot, anchoredPosition or offsets moves the object; sizeDelta alone keeps
+    /// anchoredPosition; setting localPosition or position sets anchoredPosition.
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition;
+        Vector2 mAnchorMin = new Vector2(0.5f, 0.5f);
+        Vector2 mAnchorMax = new Vector2(0.5f, 0.5f);
+        Vector2 mAnchoredPosition;
+        Vector2 mPivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMin { get { return mAnchorMin; } set { mAnchorMin = value; hasChanged = true; } }
+
+        public Vector2 anchorMax { get { return mAnchorMax; } set { mAnchorMax = value; hasChanged = true; } }
+
+        public Vector2 anchoredPosition { get { return mAnchoredPosition; } set { mAnchoredPosition = value; hasChanged = true; } }
+
+        public Vector2 pivot { get { return mPivot; } set { mPivot = value; hasChanged = true; } }
 
         internal void CopyRect(RectTransform o)
         {
-            anchorMin = o.anchorMin;
-            anchorMax = o.anchorMax;
-            anchoredPosition = o.anchoredPosition;
+            mAnchorMin = o.mAnchorMin;
+            mAnchorMax = o.mAnchorMax;
+            mAnchoredPosition = o.mAnchoredPosition;
             sizeDelta = o.sizeDelta;
-            pivot = o.pivot;
+            mPivot = o.mPivot;
+        }
+
+        /// The anchor reference point in the parent's space: the point at the pivot's fraction of the
+        /// rectangle the anchors mark out in the parent's rect (the origin without a RectTransform parent).
+        Vector2 AnchorPoint()
+        {
+            if (!(parent is RectTransform p))
+            {
+                return Vector2.zero;
+            }
+            Rect r = p.rect;
+            return new Vector2(r.x, r.y) + Vector2.Scale(r.size, mAnchorMin + Vector2.Scale(mAnchorMax - mAnchorMin, mPivot));
+        }
+
+        internal override Vector3 LocalPosition()
+        {
+            Vector2 p = AnchorPoint() + mAnchoredPosition;
+            return new Vector3(p.x, p.y, base.LocalPosition().z);
+        }
+
+        internal override void SetLocalPosition(Vector3 value)
+        {
+            mAnchoredPosition = (Vector2)value - AnchorPoint();
+            base.SetLocalPosition(value);
         }
 
         public Vector2 offsetMin
