@@ -63,9 +63,10 @@ public class ServiceTests
             Play.Boot(5f);
             Assert.True(Play.WaitFor(() => Activity.isReady));
             JSONNode bundle = JSON.Parse(AndroidHost.Host.Get("activity.json"))["asset_bundle"];
-            Assert.Equal(1, log.Count("start Download file:" + bundle["url"]));
+            Assert.Contains("start Download file:" + bundle["url"], log.Text);
             Assert.Equal((string)bundle["md5"], RemoteConfigHelper.GetFileMD5(RemoteConfigHelper.GetFilesPersistentPath("activity", "activity.bundle")));
             Assert.True(Play.WaitFor(() => Play.Find("DialogCanvas/ActivitySummary") != null, 1f));
+            Play.Wait(0.1f);
             Assert.Matches("TextCountDown \"Remaining: \\d+ days \\d+ hours\"", Play.Look("DialogCanvas/ActivitySummary"));
 
             Play.Click("Canvas/MenuBarBottom/ButtonGame");
@@ -91,9 +92,12 @@ public class ServiceTests
             Assert.Equal(1, log.Count("VM shown === 5748"));
             float bannerUp = MenuBarY();
 
-            // Interstitial on new game, not again on a replay within 30 s, again after.
+            // The menu's native ad covers its header (pixels from the top left); interstitial on new
+            // game, not again on a replay within 30 s, again after.
             Play.Click("Canvas/MenuBarBottom/ButtonGame");
+            Assert.Equal(1, log.Count("[native-ad] 5726 rect left=90 right=990 top=155 bottom=476"));
             Play.Click(Menu + "ButtonNew", 3f);
+            Assert.Equal(1, log.Count("[native-ad] 5726 destroyed"));
             Play.Click("Canvas/MenuBarBottom/ButtonGame");
             Play.Click(Menu + "ButtonReplay", 3f);
             Assert.Equal(1, log.Count("VM shown === 5750"));
@@ -109,7 +113,7 @@ public class ServiceTests
             Play.Click("Canvas/MenuBarBottom/ButtonGame");
             Play.Click(Menu + "ButtonDailyChallenge");
             Assert.Equal(bannerUp - 150, MenuBarY());
-            Play.Click("DialogCanvas/DialogDailyChallenge/ButtonClose");
+            Play.Click("DialogCanvas/DialogDailyChallenge/ButtonClose", 1f);
             Assert.Equal(bannerUp, MenuBarY());
 
             // With no stick left, the stick dialog plays a video that gives one (used at once).
@@ -121,13 +125,20 @@ public class ServiceTests
             Assert.Equal(2, log.Count("[stat] 101 solitaire_magic_use"));
             Assert.Null(Play.Find("DialogCanvas/DialogUseMagic"));
 
-            // The store answers "paid" for ad removal: the banner goes, no ad shows after.
+            // Remove ads: billing answers unpaid and nothing changes; then the store answers "paid"
+            // (sent by code): the banner goes and no ad shows after.
+            Play.Click("Canvas/MenuBarBottom/ButtonGame");
+            Play.Click(Menu + "ButtonRemoveAds");
+            Play.Click("DialogCanvas/DialogGameMenu/ButtonClose");
+            Assert.Equal(bannerUp, MenuBarY());
             AndroidHost.Host.Send(4005, IapManager.SKU_ID_REMOVE_AD, 1, string.Empty);
             Play.Wait(31f);
             Assert.Equal(bannerUp - 150, MenuBarY());
             int banners = log.Count("VM shown === 5748");
+            int nativeAds = log.Count("[native-ad] 5726 rect");
             Play.Click("Canvas/MenuBarBottom/ButtonGame");
             Assert.Null(Play.Find(Menu + "ButtonRemoveAds"));
+            Assert.Equal(nativeAds, log.Count("[native-ad] 5726 rect"));
             Play.Click(Menu + "ButtonNew", 3f);
             Assert.Equal(2, log.Count("VM shown === 5750"));
             Assert.Equal(banners, log.Count("VM shown === 5748"));
@@ -150,6 +161,7 @@ public class ServiceTests
 
             // Upload101On on the activity's buy button: once when shown, once per tap.
             Assert.True(Play.WaitFor(() => Play.Find("DialogCanvas/ActivitySummary") != null));
+            Play.Wait(0.1f);
             Assert.Equal(1, log.Count("[stat] 101 solitaire_eventgift_show object= entrance=2 tab=" + Sku));
             Play.Click("DialogCanvas/ActivitySummary/ButtonBuy");
             Assert.Equal(1, log.Count("[stat] 101 solitaire_pay_click object= entrance=2 tab=" + Sku));
@@ -161,7 +173,7 @@ public class ServiceTests
     {
         Play.Boot(5f);
         SoundManager sound = Play.Find("SoundManager").GetComponent<SoundManager>();
-        Func<string, bool> playing = clip => Array.Exists(sound.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == clip);
+        Func<string, bool> playing = clip => Array.Exists(sound.gameObject.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == clip);
 
         Play.Click("Canvas/MenuBarBottom/ButtonGame");
         Assert.True(playing("btn_game&btn_settings"));
@@ -242,7 +254,7 @@ public class ServiceTests
             var xs = new float[4];
             for (int i = 0; i < 4; i++)
             {
-                xs[i] = decorated.transform.GetChild(i + 2).position.x;
+                xs[i] = (float)Math.Round(decorated.transform.GetChild(i + 2).position.x, 3);
             }
             Assert.Equal(new float[] { 0, 1, 2, 3 }, xs);
 

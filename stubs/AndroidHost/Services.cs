@@ -67,13 +67,14 @@ namespace com.tellera.card.remote_configs
     public class RemoteConfigManager
     {
         /// Fetches <server>/<name>.json in the background and hands "name,content" to RemoteConfigHelper;
-        /// nothing comes back when the fetch fails.
+        /// nothing comes back when the fetch fails, or when the app run that asked is gone (new data folder).
         public static void getConfiguration(HostActivity activity, string name)
         {
+            string run = Application.persistentDataPath;
             Task.Run(() =>
             {
                 string content = Host.Get(name + ".json");
-                if (content != null)
+                if (content != null && run == Application.persistentDataPath)
                 {
                     EngineLoop.UnitySendMessage("RemoteConfigHelper", "OnConfigRetrieveSuccess", name + "," + content);
                 }
