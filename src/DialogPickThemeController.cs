@@ -58,8 +58,9 @@ public class DialogPickThemeController : DialogController
     }
 
     /// <summary>
-    /// The button is interactable only when the toggle is not: for an unowned item, or an owned one
-    /// still to be downloaded. With too few coins ConsumeCoins opens the coins dialog.
+    /// The button is interactable only when the toggle is not: for an unowned item, an owned one
+    /// still to be downloaded, or the selected one, which is applied again (a backdrop picked alone
+    /// since has left it out of use). With too few coins ConsumeCoins opens the coins dialog.
     /// </summary>
     void OnClickItem(ThemeItem item)
     {
@@ -74,7 +75,11 @@ public class DialogPickThemeController : DialogController
             Prefs.Instance.Save();
             item.owned = true;
         }
-        if (item.resourceLoaded)
+        if (item.resourceLoaded && item.toggle.isOn)
+        {
+            GameTheme.instance.ChangeConfig(ThemeConfigType.MainTheme, item.bean.id.ToString());
+        }
+        else if (item.resourceLoaded)
         {
             item.toggle.isOn = true;
         }
