@@ -1647,9 +1647,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			yield return deck[(int)Deck.Col.FACE_UP][deck[(int)Deck.Col.FACE_UP].Count - 1].id;
 		}
 
-		if (deck[0].Count == 0 && HasReachedDeckTraverseLimit()) {
-			yield break;
-		}
 		ColumnPosition faceDown = new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FREE);
 		// row never goes below 0, so the loop ends on the last partial draw.
 		for (int row = deck[0].Count; row != 0;) {
@@ -1659,6 +1656,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 				row = 0;
 			}
 			yield return this[faceDown][row].id;
+		}
+		// The face-up cards below the top come back only through a recycle.
+		if (HasReachedDeckTraverseLimit()) {
+			yield break;
 		}
 		int row2 = -1;
 		while (true) {
