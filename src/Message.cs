@@ -3,7 +3,7 @@ using System.Globalization;
 
 /// <summary>
 /// A message from the host, sent as the text "what,arg1,arg2,extra": three integers, then extra as
-/// the rest of the text (it may hold commas, e.g. JSON). Format writes this text; Obtain reads it.
+/// the rest of the text (it may hold commas, e.g. JSON); the host writes it, Obtain reads it.
 /// Missing parts read as 0 and an empty extra.
 /// </summary>
 public class Message
@@ -22,11 +22,6 @@ public class Message
         message.arg2 = ParseInt(parts, 2);
         message.extra = parts.Length > 3 ? parts[3] : string.Empty;
         return message;
-    }
-
-    public static string Format(int what, int arg1, int arg2, string extra)
-    {
-        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", what, arg1, arg2, extra);
     }
 
     private static int ParseInt(string[] parts, int index)

@@ -127,6 +127,5 @@ public class CoreRuleTests
     {
         Message message = Message.Obtain(text);
         Assert.Equal(new object[] { what, arg1, arg2, extra }, new object[] { message.what, message.arg1, message.arg2, message.extra });
-        Assert.Equal(text.Contains(",") ? text : text + ",0,0,", Message.Format(what, arg1, arg2, extra));
     }
 }

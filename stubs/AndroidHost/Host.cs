@@ -30,7 +30,7 @@ namespace AndroidHost
             EngineLoop.UnitySendMessage(target, "HandleMessage", Format(what, arg1, arg2, extra));
         }
 
-        /// The text the game's Message.Obtain reads: "what,arg1,arg2,extra" (same as Message.Format).
+        /// The text the game's Message.Obtain reads: "what,arg1,arg2,extra".
         public static string Format(int what, int arg1, int arg2, string extra)
         {
             return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", what, arg1, arg2, extra);
