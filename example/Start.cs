@@ -25,8 +25,8 @@ public static class Start
         EngineLoop.Step();
     }
 
-    /// An active object by path from a root ("Canvas/MenuBarBottom/ButtonUndo", "A/Cell#2" for the second
-    /// of several Cells), or a card by its code
+    /// An active object by path from a root ("Canvas/MenuBarBottom/ButtonUndo", "A/Cell#2/B" through the
+    /// second of several Cells), or a card by its code
     /// ("card:QH", "card:10S", "card:AD"); null when there is none.
     public static GameObject Find(string path)
     {
@@ -42,25 +42,44 @@ public static class Start
             }
             return null;
         }
-        // "A/B/Cell#3": the third active child named Cell under A/B, for copies of one name.
-        int hash = path.LastIndexOf('#');
-        int slash = path.LastIndexOf('/');
-        if (hash > slash + 1 && slash > 0)
+        // "A/Cell#3/B": the third active Cell under A, for copies of one name.
+        if (path.Contains("#"))
         {
-            GameObject parent = GameObject.Find("/" + path.Substring(0, slash));
-            string name = path.Substring(slash + 1, hash - slash - 1);
-            int n = int.Parse(path.Substring(hash + 1));
-            for (int i = 0; parent != null && i < parent.transform.childCount; i++)
+            Transform t = null;
+            foreach (string segment in path.Split('/'))
             {
-                GameObject child = parent.transform.GetChild(i).gameObject;
-                if (child.name == name && child.activeInHierarchy && --n == 0)
+                int hash = segment.LastIndexOf('#');
+                t = Nth(t, hash > 0 ? segment.Substring(0, hash) : segment, hash > 0 ? int.Parse(segment.Substring(hash + 1)) : 1);
+                if (t == null)
                 {
-                    return child;
+                    return null;
                 }
             }
-            return null;
+            return t.gameObject;
         }
         return GameObject.Find("/" + path);
+    }
+
+    /// The n-th active object of that name under parent (among the roots when parent is null).
+    static Transform Nth(Transform parent, string name, int n)
+    {
+        var candidates = new List<Transform>();
+        if (parent == null)
+        {
+            AllObjects().ForEach(go => { if (go.transform.parent == null) candidates.Add(go.transform); });
+        }
+        for (int i = 0; parent != null && i < parent.childCount; i++)
+        {
+            candidates.Add(parent.GetChild(i));
+        }
+        foreach (Transform t in candidates)
+        {
+            if (t.name == name && t.gameObject.activeInHierarchy && --n == 0)
+            {
+                return t;
+            }
+        }
+        return null;
     }
 
     /// A tap on the object at path; false when there is none.
