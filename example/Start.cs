@@ -66,7 +66,7 @@ public static class Start
         var candidates = new List<Transform>();
         if (parent == null)
         {
-            AllObjects().ForEach(go => { if (go.transform.parent == null) candidates.Add(go.transform); });
+            EngineLoop.AllObjects().ForEach(go => { if (go.transform.parent == null) candidates.Add(go.transform); });
         }
         for (int i = 0; parent != null && i < parent.childCount; i++)
         {
@@ -111,7 +111,7 @@ public static class Start
         var text = new StringBuilder();
         if (string.IsNullOrEmpty(path))
         {
-            foreach (GameObject go in AllObjects())
+            foreach (GameObject go in EngineLoop.AllObjects())
             {
                 if (go.transform.parent == null && go.activeInHierarchy)
                 {
@@ -198,7 +198,7 @@ public static class Start
     static List<CardController> Cards()
     {
         var cards = new List<CardController>();
-        foreach (GameObject go in AllObjects())
+        foreach (GameObject go in EngineLoop.AllObjects())
         {
             CardController card = go.activeInHierarchy ? go.GetComponent<CardController>() : null;
             if (card != null && card.data != null)
@@ -207,13 +207,6 @@ public static class Start
             }
         }
         return cards;
-    }
-
-    /// The stand-in keeps its object list internal; the start reads it to list the roots.
-    static List<GameObject> AllObjects()
-    {
-        MethodInfo all = typeof(EngineLoop).GetMethod("AllObjects", BindingFlags.Static | BindingFlags.NonPublic);
-        return new List<GameObject>((List<GameObject>)all.Invoke(null, null));
     }
 
     static Vector2 ScreenPoint(GameObject go)

@@ -45,48 +45,42 @@ public class SpriteRendererAlphaAccessor : IAlphaPropertyAccessor
     public Component alphaComponent { get { return mRenderer; } }
 }
 
-public class UITextAlphaAccessor : IAlphaPropertyAccessor
+/// <summary>
+/// UI graphics (Text, Image) fade through their colour's alpha.
+/// </summary>
+public abstract class UIGraphicAlphaAccessor : IAlphaPropertyAccessor
 {
-    private Text mText;
+    private Graphic mGraphic;
 
-    public UITextAlphaAccessor(Text t)
+    protected UIGraphicAlphaAccessor(Graphic g)
     {
-        mText = t;
+        mGraphic = g;
     }
 
     public float alpha
     {
-        get { return mText.color.a; }
+        get { return mGraphic.color.a; }
         set
         {
-            Color color = mText.color;
+            Color color = mGraphic.color;
             color.a = value;
-            mText.color = color;
+            mGraphic.color = color;
         }
     }
 
-    public Component alphaComponent { get { return mText; } }
+    public Component alphaComponent { get { return mGraphic; } }
 }
 
-public class UIImageAlphaAccessor : IAlphaPropertyAccessor
+public class UITextAlphaAccessor : UIGraphicAlphaAccessor
 {
-    private Image mImage;
-
-    public UIImageAlphaAccessor(Image i)
+    public UITextAlphaAccessor(Text t) : base(t)
     {
-        mImage = i;
     }
+}
 
-    public float alpha
+public class UIImageAlphaAccessor : UIGraphicAlphaAccessor
+{
+    public UIImageAlphaAccessor(Image i) : base(i)
     {
-        get { return mImage.color.a; }
-        set
-        {
-            Color color = mImage.color;
-            color.a = value;
-            mImage.color = color;
-        }
     }
-
-    public Component alphaComponent { get { return mImage; } }
 }

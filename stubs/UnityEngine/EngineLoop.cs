@@ -143,7 +143,8 @@ namespace UnityEngine
             sObjects.Add(go);
         }
 
-        internal static List<GameObject> AllObjects()
+        /// Stand-in extra: every live object (the start lists the roots from it).
+        public static List<GameObject> AllObjects()
         {
             sObjects.RemoveAll(go => go.mDestroyed);
             return sObjects;
