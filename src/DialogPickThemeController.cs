@@ -112,29 +112,29 @@ public class DialogPickThemeController : DialogController
 
     public void OnClickButtonBackdrop()
     {
-        OpenStore(ThemeConfigType.Backdrop, Prefs.UNSEEN_NEW_BACKDROP_COUNT, "unseen_backdrop_change");
+        OpenStore(ThemeConfigType.Backdrop, Notification.SimpleCheckEvent.UnseenBackdropChange);
     }
 
     public void OnClickButtonCardFace()
     {
-        OpenStore(ThemeConfigType.CardFace, Prefs.UNSEEN_NEW_CARDFACE_COUNT, "unseen_cardface_change");
+        OpenStore(ThemeConfigType.CardFace, Notification.SimpleCheckEvent.UnseenCardFaceChange);
     }
 
     public void OnClickButtonCardBack()
     {
-        OpenStore(ThemeConfigType.CardBack, Prefs.UNSEEN_NEW_CARDBACK_COUNT, "unseen_cardback_change");
+        OpenStore(ThemeConfigType.CardBack, Notification.SimpleCheckEvent.UnseenCardBackChange);
     }
 
     /// <summary>
     /// Opens the store prefab "DialogStore" + type name; entering it marks that type's new items
     /// as seen, as the themes button does for main themes.
     /// </summary>
-    void OpenStore(ThemeConfigType type, string unseenKey, string unseenEvent)
+    void OpenStore(ThemeConfigType type, Notification.SimpleCheckEvent unseen)
     {
         GameObject prefab = DialogManager.Instance.LoadDialog("DialogStore" + type);
         DialogManager.Instance.ShowDialog(prefab);
-        Prefs.Instance.SetInt(unseenKey, 0);
+        Prefs.Instance.SetInt(Notification.Events.PrefKeysToCheck[(int)unseen], 0);
         Prefs.Instance.Save();
-        Notification.Publisher.Instance.Publish(unseenEvent, null);
+        Notification.Publisher.Instance.Publish(Notification.Events.EventNames[(int)unseen], null);
     }
 }
