@@ -211,14 +211,15 @@ public class Game : MonoBehaviour
     {
         BasicGameData ret = null;
         int capacity = CardDistributionSelector.GetCapacity();
-        // Retries random presets until one differs from every recent deal; this loop never ends if
-        // every preset deal is in the history.
-        while (true)
+        // Looks through the presets from one random index and takes the first that differs from every
+        // recent deal; when every preset deal is in the history, takes the one at the start index.
+        int start = UnityEngine.Random.Range(0, capacity);
+        for (int n = 0; n <= capacity; ++n)
         {
-            int idx = UnityEngine.Random.Range(0, capacity);
+            int idx = (start + n) % capacity;
             ret = new NumberedBasicGameData(maxDrawCount, CardDistributionSelector.GetGameNumber(idx));
             ret.DealCards();
-            for (int i = 0; i < historyGameData.Count; ++i)
+            for (int i = 0; n < capacity && i < historyGameData.Count; ++i)
             {
                 BasicGameData historyGameDataData = historyGameData[i];
                 if (ret.Equals(historyGameDataData))

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Xunit;
 
 /// The rules the board jobs rest on, played on the preset deals (moves as in Board, BoardTests.cs).
@@ -121,8 +123,10 @@ public class BoardRuleTests
         Assert.True(HintReaches("cardback", "GameView/Deck/cardbase1"));
     }
 
+    /// After a dead end every New Game deals from the winnable library (twenty deals), one that is not
+    /// among the ten recent deals, for more New Games in a row than the history holds.
     [Fact]
-    public void DeadEndSkipsWasteCardsThatCannotComeBackAndTheNextDealIsAWinnableOne()
+    public void DeadEndSkipsWasteCardsThatCannotComeBackAndTheNextDealsAreWinnableOnes()
     {
         Board.Deal();
         Board.ReplayInVegas();
@@ -135,12 +139,22 @@ public class BoardRuleTests
 
         // A player past the three preset deals.
         Prefs.Instance.SetInt("game_count", 3);
-        Board.Menu("ButtonNew");
-        NumberedBasicGameData deal = Assert.IsType<NumberedBasicGameData>(LastDeal());
         IEnumerable<int> library = Enumerable.Range(0, CardDistributionSelector.GetCapacity()).Select(CardDistributionSelector.GetGameNumber);
-        Assert.Contains(deal.gameNumber, library);
-        CardModel top = deal[ContainerType.TABLEAU][6][6];
-        Assert.Equal("up TABLEAU 6/6", Board.At(Start.Code(top)));
+        var dealt = new List<int>();
+        Task newGames = Task.Run(() =>
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Board.Menu("ButtonNew");
+                NumberedBasicGameData deal = Assert.IsType<NumberedBasicGameData>(LastDeal());
+                Assert.Contains(deal.gameNumber, library);
+                Assert.DoesNotContain(deal.gameNumber, dealt.Skip(dealt.Count - 10));
+                dealt.Add(deal.gameNumber);
+                CardModel top = deal[ContainerType.TABLEAU][6][6];
+                Assert.Equal("up TABLEAU 6/6", Board.At(Start.Code(top)));
+            }
+        });
+        Assert.True(newGames.Wait(TimeSpan.FromSeconds(60)), "a New Game did not end");
     }
 
     [Fact]
