@@ -23,7 +23,7 @@ public static class Program
     }
 
     /// Runs one command; false on quit.
-    static bool Run(string line)
+    public static bool Run(string line)
     {
         string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0)
@@ -53,7 +53,11 @@ public static class Program
                 break;
             case "host":
                 // What the Android app would send: host <what> <arg1> <arg2> [extra].
-                if (words.Length >= 4)
+                if (words.Length >= 4 && (int.Parse(words[1]) == 4005 || int.Parse(words[1]) == 4016))
+                {
+                    Console.WriteLine("purchases are answered by the billing stand-in, which answers unpaid");
+                }
+                else if (words.Length >= 4)
                 {
                     AndroidHost.Host.Send(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), words.Length > 4 ? string.Join(" ", words, 4, words.Length - 4) : string.Empty);
                 }

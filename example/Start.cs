@@ -159,6 +159,14 @@ public static class Start
                 text.Append(" card:").Append(Code(card.data)).Append(card.data.frontIsShown ? " up " : " down ")
                     .Append(pos.containerType).Append(' ').Append(pos.col).Append('/').Append(pos.row);
             }
+            else if (c is Gradient gradient && gradient.enabled)
+            {
+                text.Append(" gradient ").Append(gradient.topColor).Append(' ').Append(gradient.bottomColor);
+            }
+            else if (c is Shadow shadow && shadow.enabled)
+            {
+                text.Append(" shadow ").Append((Color32)shadow.effectColor).Append(' ').Append(shadow.effectDistance);
+            }
             else if (c is SpriteRenderer renderer && renderer.sprite != null && go.GetComponent<CardController>() == null)
             {
                 text.Append(" sprite=").Append(renderer.sprite.name);

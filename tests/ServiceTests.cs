@@ -266,12 +266,11 @@ public class ServiceTests
             Assert.Equal(new Vector3(1, 0, 0), curve.GetDirection(0.5f));
 
             // ThemeFont: the status bar style from the main theme's Font/config.json, with its gradient and shadow.
-            Text label = Spawn("{\"rect\":{},\"components\":[{\"UnityEngine.UI.Text\":{}},{\"Gradient\":{}},{\"UnityEngine.UI.Shadow\":{}},"
-                + "{\"ThemeFont\":{\"text\":\"\",\"fontType\":\"StatusBar\"}}]}").GetComponent<Text>();
-            Play.Wait(0.1f);
+            Text label = Play.Find("Canvas/StatusBar/TextScore").GetComponent<Text>();
             Assert.Equal(36, label.fontSize);
             Assert.Equal("theme_font", label.font.name);
             Gradient gradient = label.GetComponent<Gradient>();
+            Assert.True(gradient.enabled);
             Assert.Equal(new Color32(0xE0, 0xE0, 0xE0, 0xFF), gradient.bottomColor);
             Assert.Equal(new Vector2(1, -1), label.GetComponent<Shadow>().effectDistance);
             Assert.Equal(28, Play.Find("Canvas/MenuBarBottom/ButtonGame/Text").GetComponent<Text>().fontSize);

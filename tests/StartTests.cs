@@ -24,4 +24,17 @@ public class StartTests
         Assert.Equal(52, System.Text.RegularExpressions.Regex.Matches(screen, " card:").Count);
         Assert.True(Play.WaitFor(() => Play.Find("DialogCanvas/DialogNoUpdate") != null));
     }
+
+    /// Purchases are answered by the billing stand-in alone: a typed host line pays for nothing.
+    [Fact]
+    public void TheStartsHostLineRefusesBillingAnswersAndPassesTheRest()
+    {
+        Play.Boot();
+        Program.Run("host 4005 3 1");
+        Program.Run("host 4016 3 1");
+        Assert.Equal(0, PlayerPrefs.GetInt(Prefs.COIN));
+        Assert.Null(Play.Find("DialogCanvas/DialogGotCoins"));
+        Program.Run("host 4015 120 2500 3");
+        Assert.NotNull(Play.Find("DialogCanvas/DialogTokenCoinPrompt"));
+    }
 }
