@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 /// <summary>
 /// Store lists per ThemeConfigType: the local catalogue, plus the store list once loaded. The
 /// store list of a type is the remote config "theme_store_" + type name (for example
-/// "theme_store_Backdrop"), fetched by RemoteConfigHelper online or from its cache.
+/// "theme_store_Backdrop"), fetched by RemoteConfigHelper online or from its cache; the list it
+/// saved last is read back after a restart.
 /// </summary>
 public class ThemeStore
 {
@@ -36,6 +38,10 @@ public class ThemeStore
         {
             result.allList.Add(ThemeParser.GetBean(id));
         }
+        // A store list loaded in an earlier run comes back from where RemoteConfigHelper saved it.
+        string saved = RemoteConfigHelper.GetFilesPersistentPath(CONFIG_PREFIX + type, CONFIG_PREFIX + type);
+        if (!mStoreData.ContainsKey(type) && File.Exists(saved))
+            mStoreData[type] = ThemeStoreParaser.GetThemeBeanResult(File.ReadAllText(saved));
         ThemeBeanResult store;
         if (mStoreData.TryGetValue(type, out store))
         {

@@ -110,7 +110,7 @@ public class DialogRuleTests
     [Fact]
     public void RewardsAreDrawnByWeightAndThemeRewardsAreUnownedPaidItemsOfTheirKindElseCoins()
     {
-        Play.Boot(1f);
+        Play.Boot();
         Assert.Equal(1000, RewardCardController.probabilityRewardOfType.Sum());
         ThemeConfigType[] kinds = { ThemeConfigType.Backdrop, ThemeConfigType.CardFace, ThemeConfigType.CardBack };
         UnityEngine.Random.InitState(7);
@@ -281,30 +281,36 @@ public class DialogRuleTests
     }
 
     [Fact]
-    public void AFailedStoreDownloadLeavesTheThemeAsItWas()
+    public void FailedStoreDownloadsLeaveTheThemeAndThePreviewAsTheyWere()
     {
         const string store = "DialogCanvas/DialogStoreCardBack";
-        Play.Boot(5f);
-        // The store list the host gave earlier (cached) names a bundle the server does not have.
-        string cache = RemoteConfigHelper.GetFilesPersistentPath("theme_store_CardBack", "theme_store_CardBack");
-        Directory.CreateDirectory(Path.GetDirectoryName(cache));
-        File.WriteAllText(cache, AndroidHost.Host.Get("theme_store_CardBack.json").Replace("2030001.bundle", "missing.bundle"));
-        ResourceController.GetInstance().GainCoins(1000);
-        CardController card = Play.Find("card:KH").GetComponent<CardController>();
-        Sprite before = card.backSprite;
-        Play.Click("Canvas/MenuBarBottom/ButtonTheme");
-        Play.Click("DialogCanvas/DialogPickTheme/ButtonCardBack", 0.5f);
-        Play.Click(store + "/ButtonRefresh");
-        StoreItem item = null;
-        Assert.True(Play.WaitFor(() => (item = DialogTests.StoreItemOf(store, 2030001)) != null));
-        EventSystem.current.Click(item.button.gameObject);
-        Assert.True(Play.WaitFor(() => Play.Find("DialogCanvas/DialogDownloadProgress") == null));
-        Play.Wait(0.1f);
-        Assert.Equal("1000000", GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack));
-        Assert.Same(before, card.backSprite);
-        // Bought, still to be downloaded.
-        Assert.True(item.owned);
-        Assert.Contains("LabelDownload", Play.Look(store + "/ScrollView/Viewport/Content/ItemsAll"));
+        using (var log = new ConsoleLog())
+        {
+            Play.Boot(5f);
+            // The store list the host gave earlier (cached) names a bundle and a preview the server does not have.
+            string cache = RemoteConfigHelper.GetFilesPersistentPath("theme_store_CardBack", "theme_store_CardBack");
+            Directory.CreateDirectory(Path.GetDirectoryName(cache));
+            File.WriteAllText(cache, AndroidHost.Host.Get("theme_store_CardBack.json").Replace("2030001.bundle", "missing.bundle").Replace("2030001.png", "missing.png"));
+            ResourceController.GetInstance().GainCoins(1000);
+            CardController card = Play.Find("card:KH").GetComponent<CardController>();
+            Sprite before = card.backSprite;
+            Play.Click("Canvas/MenuBarBottom/ButtonTheme");
+            Play.Click("DialogCanvas/DialogPickTheme/ButtonCardBack", 0.5f);
+            Play.Click(store + "/ButtonRefresh");
+            StoreItem item = null;
+            Assert.True(Play.WaitFor(() => (item = DialogTests.StoreItemOf(store, 2030001)) != null
+                && log.Count("[stat] 101 solitaire_cardback_preview object= entrance=2030001 tab=0") > 0));
+            Assert.True(item.transform.Find("DefaultPreview").gameObject.activeSelf);
+            Assert.False(item.transform.Find("ImageLock").gameObject.activeSelf);
+            EventSystem.current.Click(item.button.gameObject);
+            Assert.True(Play.WaitFor(() => Play.Find("DialogCanvas/DialogDownloadProgress") == null));
+            Play.Wait(0.1f);
+            Assert.Equal("1000000", GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack));
+            Assert.Same(before, card.backSprite);
+            // Bought, still to be downloaded.
+            Assert.True(item.owned);
+            Assert.Contains("LabelDownload", Play.Look(store + "/ScrollView/Viewport/Content/ItemsAll"));
+        }
     }
 
     [Fact]

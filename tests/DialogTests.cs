@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class DialogTests
@@ -281,16 +282,28 @@ public class DialogTests
         Assert.False(second.toggle.isOn);
         before = backdrop.sprite;
 
-        // The backdrop store lists the server's item after a refresh; buying it downloads and applies it.
+        // The backdrop store lists the server's item after a refresh, with the thumbnail from its preview
+        // url and its lock; buying it downloads and applies it.
         Play.Click(pick + "/ButtonBackdrop", 0.5f);
         Play.Click("DialogCanvas/DialogStoreBackdrop/ButtonRefresh");
-        Assert.True(Play.WaitFor(() => StoreItemOf("DialogCanvas/DialogStoreBackdrop", 2010001) != null));
-        Tap(StoreItemOf("DialogCanvas/DialogStoreBackdrop", 2010001).button.gameObject);
+        StoreItem item = null;
+        Assert.True(Play.WaitFor(() => (item = StoreItemOf("DialogCanvas/DialogStoreBackdrop", 2010001)) != null
+            && item.transform.Find("ImageLock").gameObject.activeSelf));
+        Assert.NotNull(item.transform.Find("Preview").GetComponent<RawImage>().texture);
+        Assert.False(item.transform.Find("DefaultPreview").gameObject.activeSelf);
+        Tap(item.button.gameObject);
         Assert.Equal(0, PlayerPrefs.GetInt(Prefs.COIN));
         Assert.True(Play.WaitFor(() => GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop) == "2010001"));
         Play.Wait(0.1f);
         Assert.NotSame(before, backdrop.sprite);
         Assert.Null(Play.Find("DialogCanvas/DialogDownloadProgress"));
+
+        // After a restart the store shows the list it loaded last, with the bought item selected.
+        Play.Boot(5f, true);
+        Play.Click("Canvas/MenuBarBottom/ButtonTheme");
+        Play.Click(pick + "/ButtonBackdrop", 0.5f);
+        Assert.Null(Play.Find("DialogCanvas/DialogStoreBackdrop/ScrollView/Viewport/Content/PanelNoConnection"));
+        Assert.True(StoreItemOf("DialogCanvas/DialogStoreBackdrop", 2010001).toggle.isOn);
     }
 
     /// The item of a store's ALL list for a theme id.

@@ -13,12 +13,16 @@ public static class Play
 {
     public static string data;
 
-    public static void Boot(float seconds = 3f)
+    /// restart keeps the data folder of the run before.
+    public static void Boot(float seconds = 3f, bool restart = false)
     {
         // The old run's objects go first: their OnDestroy still talks to the old statics.
         EngineLoop.Reset();
         ResetStatics(typeof(Game).Assembly, Assembly.Load("AndroidHost"));
-        data = Path.Combine(Path.GetTempPath(), "solitaire-tests", Guid.NewGuid().ToString("N"));
+        if (!restart)
+        {
+            data = Path.Combine(Path.GetTempPath(), "solitaire-tests", Guid.NewGuid().ToString("N"));
+        }
         Start.Boot(data);
         EngineLoop.Run(seconds);
     }
