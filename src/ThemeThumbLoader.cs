@@ -58,6 +58,8 @@ public class ThemeThumbLoader : Observable
     void GetPreviewTexture(ThemeBean bean, ThemeConfigType type, Action<Texture2D, bool> onCreated)
     {
         byte[] data;
+        if (string.IsNullOrEmpty(bean.thumbUrl))
+            return;
         if (mPreviews.TryGetValue(bean.thumbUrl, out data))
         {
             if (data != null)
@@ -68,8 +70,6 @@ public class ThemeThumbLoader : Observable
             }
             return;
         }
-        if (string.IsNullOrEmpty(bean.thumbUrl))
-            return;
         mPreviews[bean.thumbUrl] = null;
         WWWExecutor.Instance.AddTask(new PreviewTask(bean.thumbUrl, www =>
         {
