@@ -39,9 +39,12 @@ public class ThemeStore
             result.allList.Add(ThemeParser.GetBean(id));
         }
         // A store list loaded in an earlier run comes back from where RemoteConfigHelper saved it.
-        string saved = RemoteConfigHelper.GetFilesPersistentPath(CONFIG_PREFIX + type, CONFIG_PREFIX + type);
-        if (!mStoreData.ContainsKey(type) && File.Exists(saved))
-            mStoreData[type] = ThemeStoreParaser.GetThemeBeanResult(File.ReadAllText(saved));
+        if (!mStoreData.ContainsKey(type))
+        {
+            string saved = RemoteConfigHelper.GetFilesPersistentPath(CONFIG_PREFIX + type, CONFIG_PREFIX + type);
+            if (File.Exists(saved))
+                mStoreData[type] = ThemeStoreParaser.GetThemeBeanResult(File.ReadAllText(saved));
+        }
         ThemeBeanResult store;
         if (mStoreData.TryGetValue(type, out store))
         {
