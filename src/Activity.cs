@@ -14,6 +14,9 @@ public class Activity
 
     private static bool _isReady = false;
 
+    private const int MAX_DOWNLOAD_RETRIES = 3;
+    private static int downloadRetryCount = 0;
+
     public delegate void OnReady();
 
     public static event OnReady onReadyEvent;
@@ -99,7 +102,12 @@ public class Activity
     {
         if (incompletes.Length > 0)
         {
-            RemoteConfigHelper.Instance.DownloadFilesAsync(CONFIG_NAME, fileNames, urls, OnAssetsDownloadFinish);
+            // A failed download is tried again at most MAX_DOWNLOAD_RETRIES times; after that the
+            // activity stays not ready until the next start.
+            if (downloadRetryCount++ < MAX_DOWNLOAD_RETRIES)
+            {
+                RemoteConfigHelper.Instance.DownloadFilesAsync(CONFIG_NAME, fileNames, urls, OnAssetsDownloadFinish);
+            }
         }
         else
         {

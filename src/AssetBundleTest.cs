@@ -83,9 +83,9 @@ public class AssetBundleTest : MonoBehaviour
             bundle = DownloadHandlerAssetBundle.GetContent(www);
         }
 
-        // Looks up the asset named styles_fonts as a TextAsset. A missing asset gives null, which
-        // the branch below logs as an error.
-        TextAsset json = bundle.LoadAsset<TextAsset>("styles_fonts");
+        // Looks up the asset named styles_fonts as a TextAsset. A missing bundle or asset gives
+        // null, which the branch below logs as an error.
+        TextAsset json = bundle == null ? null : bundle.LoadAsset<TextAsset>("styles_fonts");
         if (json == null)
         {
             Debug.Log("Load json error ");
@@ -114,7 +114,7 @@ public class AssetBundleTest : MonoBehaviour
         // Logging whether bundle is null shows whether a bundle was built before the lookup runs
         // on it.
         Debug.Log("bundle is null ? " + (bundle == null));
-        TextAsset json = bundle.LoadAsset<TextAsset>("styles_fonts");
+        TextAsset json = bundle == null ? null : bundle.LoadAsset<TextAsset>("styles_fonts");
         if (json == null)
         {
             Debug.Log("Load json error ");

@@ -77,6 +77,11 @@ public class BottomMenuBarController : MonoBehaviour
 
     private void UpdatePosition()
     {
+        // Offsets are those of the shown bar, so a hidden or moving bar keeps its place.
+        if (!mIsVisible || isRunningAnimate)
+        {
+            return;
+        }
         RectTransform rect = GetComponent<RectTransform>();
 
         rect.offsetMin = new Vector2(rect.offsetMin.x, mOffsetMin + mBannerHeight);

@@ -468,7 +468,7 @@ public class DialogDailyChallengeController : DialogController
             DayItem selectedDayItem = null;
             if (todayItem.state == DayItem.State.AVAILABLE)
             {
-                todayItem.selected = true;
+                SelectDayItem(todayItem.gameObject);
                 selectedDayItem = todayItem;
             }
             else

@@ -286,8 +286,7 @@ public class DialogGameController : DialogController
 
             // Each switch to the no-ad header shrinks the frame by 321 px again, split as 160 from
             // the top and 160 from the bottom because of integer division. It is not idempotent,
-            // and OnClickCloseAd applies it twice: once through the setter and once through the
-            // direct call.
+            // so OnClickCloseAd applies it once.
             if (headerType == HEADER_TYPE_NO_AD)
             {
                 RectTransform frameRect = _frame.GetComponent<Image>().rectTransform;
@@ -304,7 +303,7 @@ public class DialogGameController : DialogController
 
     private void OnClickCloseAd()
     {
-        headerType = HEADER_TYPE_NO_AD;
+        mHeaderType = HEADER_TYPE_NO_AD;
         UpdateHeader();
     }
 }

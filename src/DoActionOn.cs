@@ -33,8 +33,8 @@ public class DoActionOn : MonoBehaviour {
     [SerializeField]
     private Action[] actions;
     /// <summary>
-    /// One field per event kind. When several entries share a kind, the field holds the listener of
-    /// the last entry of that kind.
+    /// One field per event kind. When several entries share a kind, the field holds the listeners of
+    /// all entries of that kind, registered as one.
     /// </summary>
     System.Action<string> itemsNotBoughtListener;
     System.Action<string> notItemsNotBoughtListener;
@@ -58,7 +58,8 @@ public class DoActionOn : MonoBehaviour {
                     {
                         // A listener is registered only when the condition does not already pass
                         // at Start.
-                        notItemsNotBoughtListener = (key) =>
+                        Prefs.Instance.RemoveOnValueChangeListener("owned_items", notItemsNotBoughtListener);
+                        notItemsNotBoughtListener += (key) =>
                         {
                             // The listener ignores changes to any key other than the owned-items
                             // key.
@@ -83,7 +84,8 @@ public class DoActionOn : MonoBehaviour {
                     else
                     {
                         // Same pattern as above, for the ItemsNotBought check.
-                        itemsNotBoughtListener = (key) =>
+                        Prefs.Instance.RemoveOnValueChangeListener("owned_items", itemsNotBoughtListener);
+                        itemsNotBoughtListener += (key) =>
                         {
                             if (key == "owned_items")
                             {
@@ -104,7 +106,8 @@ public class DoActionOn : MonoBehaviour {
                     else
                     {
                         // Same pattern, but it watches the bought-SKU key.
-                        skuBoughtListener = (key) =>
+                        Prefs.Instance.RemoveOnValueChangeListener("bought_skuids", skuBoughtListener);
+                        skuBoughtListener += (key) =>
                         {
                             if (key == "bought_skuids")
                             {
@@ -125,7 +128,8 @@ public class DoActionOn : MonoBehaviour {
                     else
                     {
                         // Same pattern, for the SkuNotBought check.
-                        notSkuBoughtListener = (key) =>
+                        Prefs.Instance.RemoveOnValueChangeListener("bought_skuids", notSkuBoughtListener);
+                        notSkuBoughtListener += (key) =>
                         {
                             if (key == "bought_skuids")
                             {

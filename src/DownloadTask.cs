@@ -64,6 +64,7 @@ public class DownloadTask : WWWExecutor.Task
                 System.IO.File.WriteAllBytes(mSavePath, bytes);
             }
         }
+        existUrls.Remove(this);
         // Runs for every outcome, so callers must check the code: 200 means the file was saved
         // unless an empty savePath or empty body was logged.
         if (taskCompleteAction != null)
@@ -75,12 +76,13 @@ public class DownloadTask : WWWExecutor.Task
     public bool Start()
     {
         // Contains uses Equals, so any listed task with the same URL blocks this one and Start
-        // returns false without queuing it.
+        // returns false without queuing it. A task is listed from Start until it completes.
         if(existUrls.Contains(this))
         {
             Debug.Log("DownloadTask is faile : url = " + mUrl + " is exist");
             return false;
         }
+        existUrls.Add(this);
         Debug.Log("DownloadTask is start : url = " + mUrl + " \nsavePath = " + mSavePath);
         WWWExecutor.Instance.AddTask(this);
         return true;

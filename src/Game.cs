@@ -145,6 +145,7 @@ public class Game : MonoBehaviour
     private void OnDestroy()
     {
         Prefs.Instance.RemoveOnValueChangeListener("auto_hint", OnAutoHintChange);
+        Activity.onReadyEvent -= OnActivityReady;
     }
 
     private void Start()
@@ -818,6 +819,7 @@ public class Game : MonoBehaviour
         switch (nextState)
         {
             case State.RunningPreparing:
+                buttonAutoCollect.gameObject.SetActive(false);
                 ResetTimer();
                 StopTimer();
                 ResetMoveCount();

@@ -110,8 +110,8 @@ public class GameTheme : Observable{
 	public void ChangeConfig(ThemeConfigType type,string value)
 	{
 		// Set before the switch on purpose. A default Backdrop recurses as MainTheme, and that
-		// call resets this flag to false.
-		isCommonTheme = type == ThemeConfigType.Backdrop;
+		// call resets this flag to false. A card back or face keeps it as it was.
+		isCommonTheme = type == ThemeConfigType.Backdrop || (type != ThemeConfigType.MainTheme && isCommonTheme);
 		switch(type)
 		{
 		case ThemeConfigType.Backdrop:

@@ -64,7 +64,7 @@ public class NativeView : MonoBehaviour
 
     void OnDestroy()
     {
-        if (Application.platform == RuntimePlatform.Android) {
+        if (Application.platform == RuntimePlatform.Android && bridgeToNative != null) {
             bridgeToNative.Call("destroyByUnity");
         }
     }

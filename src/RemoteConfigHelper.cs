@@ -252,7 +252,6 @@ public class RemoteConfigHelper : MonoBehaviour
             if (String.IsNullOrEmpty(www.error))
             {
                 Debug.Log("finish Download file:" + urls[i]);
-                int[] filesArray = rets.ToArray();
                 int filesCount = fileNames.Length;
                 //写文件
                 WriteFileAsync(GetFilesPersistentPath(configName, fileNames[i]), data, () =>
@@ -263,7 +262,7 @@ public class RemoteConfigHelper : MonoBehaviour
                         Debug.Log("counter = " + counter + " files count = " + filesCount);
                         if (counter == filesCount)
                         {
-                            onFinish(filesArray);
+                            onFinish(rets.ToArray());
                         }
                     });
                 });

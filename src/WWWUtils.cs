@@ -17,10 +17,10 @@ public class WWWUtils
         string status;
         if (www.responseHeaders != null && www.responseHeaders.TryGetValue(KEY_STATUS_CODE, out status) && status != null)
         {
-            // For "HTTP/1.1 200 OK" the second token gives 200. Fewer than three tokens keep -1,
-            // and a non-numeric token gives 0 because TryParse resets its out value.
+            // For "HTTP/1.1 200 OK" or "HTTP/2 200" the second token gives 200. Fewer than two
+            // tokens keep -1, and a non-numeric token gives 0 because TryParse resets its out value.
             var statusList = status.Split(new char[] { ' ' });
-            if (statusList.Length < 3 || !int.TryParse(statusList[1], out statusCode))
+            if (statusList.Length < 2 || !int.TryParse(statusList[1], out statusCode))
             {
                 Debug.Log(www.url + "\nresponse status invalid -> " + status);
             }

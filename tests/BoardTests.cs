@@ -308,6 +308,11 @@ public class BoardTests
         Board.ActUpToLast(Board.Solve, out last);
         Assert.Null(Play.Find("Canvas/ButtonAutoCollect"));
         Board.Act(last);
+        // A replay deals the cards again, so the button goes until the deal is solved once more.
+        Assert.NotNull(Play.Find("Canvas/ButtonAutoCollect"));
+        Board.Menu("ButtonReplay");
+        Assert.Null(Play.Find("Canvas/ButtonAutoCollect"));
+        Board.Act(Board.Solve);
         Play.Click("Canvas/ButtonAutoCollect");
         Assert.Null(Play.Find("Canvas/ButtonAutoCollect"));
         Assert.Equal(GameView.State.AutoCollecting, Board.View.currentState);

@@ -281,6 +281,22 @@ public class DialogRuleTests
     }
 
     [Fact]
+    public void APendingPickOfAnotherAvailableDayIsTheDayStartDeals()
+    {
+        Play.Boot(2.5f);
+        DateTime today = DateTime.Today;
+        int day = Math.Max(1, today.Day - 1);
+        var dialog = (DialogDailyChallengeController)DialogManager.Instance.ShowDialog(DialogManager.Instance.LoadDialog("DialogDailyChallenge"));
+        dialog.game = Game.GetInstance();
+        dialog.SelectMostRecentDayItemOnStart(today.Year, today.Month, day);
+        Play.Wait(0.5f);
+        Assert.True(DialogTests.Day(day).selected);
+        Assert.Equal(day == today.Day, DialogTests.Day(today.Day).selected);
+        Play.Click(Daily + "/ButtonStart", 4f);
+        Assert.Equal(day, Game.GetInstance().day);
+    }
+
+    [Fact]
     public void FailedStoreDownloadsLeaveTheThemeAndThePreviewAsTheyWere()
     {
         const string store = "DialogCanvas/DialogStoreCardBack";
@@ -324,6 +340,13 @@ public class DialogRuleTests
         EventSystem.current.Click(DialogTests.StoreItemOf("DialogCanvas/DialogStoreBackdrop", 1010002).button.gameObject);
         Play.Click("DialogCanvas/DialogStoreBackdrop/ButtonClose", 1f);
         Assert.Equal("1010002", GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop));
+        // A card back bought then keeps the backdrop's common theme.
+        ResourceController.GetInstance().GainCoins(200);
+        Play.Click("DialogCanvas/DialogPickTheme/ButtonCardBack", 0.5f);
+        EventSystem.current.Click(DialogTests.StoreItemOf("DialogCanvas/DialogStoreCardBack", 1030001).button.gameObject);
+        Play.Click("DialogCanvas/DialogStoreCardBack/ButtonClose", 1f);
+        Assert.Equal("1030001", GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack));
+        Assert.True(GameTheme.instance.IsUseCommonTheme());
         // The picker still shows the default theme selected; a tap on it must bring it back.
         EventSystem.current.Click(main.button.gameObject);
         Play.Wait(0.25f);

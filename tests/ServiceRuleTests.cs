@@ -53,6 +53,23 @@ public class ServiceRuleTests
         }
     }
 
+    [Fact]
+    public void AnActivityBundleThatKeepsFailingIsTriedThreeTimesMoreThenLeft()
+    {
+        using (var log = new ConsoleLog())
+        {
+            Play.Boot();
+            Assert.True(Play.WaitFor(() => Activity.isReady));
+            string dead = AndroidHost.Host.Server + "activity/missing.bundle";
+            JSONNode config = JSON.Parse(AndroidHost.Host.Get("activity.json"));
+            config["asset_bundle"]["url"] = dead;
+            config["asset_bundle"]["md5"] = "0";
+            EngineLoop.UnitySendMessage("RemoteConfigHelper", "OnConfigRetrieveSuccess", "activity," + config.ToString());
+            Play.Wait(3f);
+            Assert.Equal(4, log.Count("start Download file:" + dead));
+        }
+    }
+
     [Theory]
     [InlineData("AlwaysTrue", "{}", true)]
     [InlineData("NotAlwaysTrue", "{}", false)]

@@ -47,7 +47,7 @@ namespace Notification {
             OnReceive prevRecievers;
             if (notificationListeners.TryGetValue(eventKey, out prevRecievers))
             {
-                if (prevRecievers.GetInvocationList().Length > 1)
+                if (prevRecievers.GetInvocationList().Length > 1 || prevRecievers != callback)
                 {
                     prevRecievers -= callback;
                     notificationListeners[eventKey] = prevRecievers;
