@@ -53,13 +53,17 @@ public static class Program
                 break;
             case "host":
                 // What the Android app would send: host <what> <arg1> <arg2> [extra].
-                if (words.Length >= 4 && (int.Parse(words[1]) == 4005 || int.Parse(words[1]) == 4016))
+                if (words.Length >= 4)
                 {
-                    Console.WriteLine("purchases are answered by the billing stand-in, which answers unpaid");
-                }
-                else if (words.Length >= 4)
-                {
-                    AndroidHost.Host.Send(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), words.Length > 4 ? string.Join(" ", words, 4, words.Length - 4) : string.Empty);
+                    int what = int.Parse(words[1]);
+                    if (what == 4005 || what == 4016)
+                    {
+                        Console.WriteLine("purchases are answered by the billing stand-in, which answers unpaid");
+                    }
+                    else
+                    {
+                        AndroidHost.Host.Send(what, int.Parse(words[2]), int.Parse(words[3]), words.Length > 4 ? string.Join(" ", words, 4, words.Length - 4) : string.Empty);
+                    }
                 }
                 EngineLoop.Run(0.25f);
                 break;
