@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
-/// The rules the board jobs rest on, played on the preset deals (moves as in Board, BoardTests.cs).
+/// The rules the board play rests on, played on the preset deals (moves as in Board, BoardTests.cs).
 public class BoardRuleTests
 {
     /// GameView.TestMove for a card onto a column, asked of the game's own view.

@@ -144,7 +144,7 @@ static class Board
 public class BoardTests
 {
     [Fact]
-    public void J3FirstDealIsPresetZeroAndNewGameDealsTheNextPreset()
+    public void FirstDealIsPresetZeroAndNewGameDealsTheNextPreset()
     {
         Board.Deal();
         string board = Play.Look("GameView");
@@ -169,7 +169,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J4ReplayDealsTheSameLayoutAgain()
+    public void ReplayDealsTheSameLayoutAgain()
     {
         Board.Deal();
         string dealt = Play.Look("GameView");
@@ -183,7 +183,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J5TappingTheStockDrawsOneOrThreeAndTheEmptyStockRecycles()
+    public void TappingTheStockDrawsOneOrThreeAndTheEmptyStockRecycles()
     {
         Board.Deal();
         Board.Act("D");
@@ -204,7 +204,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J6DraggingMovesLegalCardsAndRunsAndSendsAnIllegalDropBack()
+    public void DraggingMovesLegalCardsAndRunsAndSendsAnIllegalDropBack()
     {
         Board.Deal();
         Board.Act("10C>JD");
@@ -232,7 +232,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J7TappingACardMovesItToAFoundationOrColumnOrShakesIt()
+    public void TappingACardMovesItToAFoundationOrColumnOrShakesIt()
     {
         Board.Deal();
         Board.Act("AH");
@@ -251,7 +251,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J8UndoTakesBackADrawAndAMoveWithItsRevealAndScore()
+    public void UndoTakesBackADrawAndAMoveWithItsRevealAndScore()
     {
         Board.Deal();
         Board.Act("10C>JD D");
@@ -265,7 +265,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J9HintShowsTheNextMoveAndOnADeadEndOffersTheStick()
+    public void HintShowsTheNextMoveAndOnADeadEndOffersTheStick()
     {
         Board.Deal();
         string dealt = Play.Look("GameView");
@@ -285,7 +285,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J10AutoHintShowsAHintAfterTenSecondsWithoutAction()
+    public void AutoHintShowsAHintAfterTenSecondsWithoutAction()
     {
         Board.Deal();
         Board.Setting("ToggleAutoHint");
@@ -301,7 +301,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J11AutoCollectAppearsOnceAllIsTurnedUpAndCollectsToTheWin()
+    public void AutoCollectAppearsOnceAllIsTurnedUpAndCollectsToTheWin()
     {
         Board.Deal();
         string last;
@@ -321,7 +321,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J12MagicStickUsesAStickThenAVideoStick()
+    public void MagicStickUsesAStickThenAVideoStick()
     {
         Board.Deal();
         Play.Click("Canvas/ButtonMagicStick");
@@ -342,7 +342,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J13DeadEndOffersTheStickThenAVideoThenNewGameOrReplay()
+    public void DeadEndOffersTheStickThenAVideoThenNewGameOrReplay()
     {
         Board.Deal();
         Board.ReplayInVegas();
@@ -365,7 +365,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J14StatusBarShowsTimeMovesAndScore()
+    public void StatusBarShowsTimeMovesAndScore()
     {
         Board.Deal();
         Play.Wait(3f);
@@ -386,7 +386,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J15WinSavesTheStatsCelebratesAndShowsTheResult()
+    public void WinSavesTheStatsCelebratesAndShowsTheResult()
     {
         Board.Deal();
         Board.Act(Board.Solve);
@@ -410,7 +410,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J16WingBoxAtTwoMinutesGivesAStickForAVideo()
+    public void WingBoxAtTwoMinutesGivesAStickForAVideo()
     {
         Board.Deal();
         Board.Act("10C>JD");
@@ -428,7 +428,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void J17LeftHandModeMirrorsTheBoardAndTheStickButton()
+    public void LeftHandModeMirrorsTheBoardAndTheStickButton()
     {
         Board.Deal();
         float stock = Play.Find("GameView/Deck/cardbase0").transform.position.x;

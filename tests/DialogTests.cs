@@ -85,7 +85,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J18ResultShowsTheRowsAndANewRecordAndNewGameDealsAfterTheRatingAnswer()
+    public void ResultShowsTheRowsAndANewRecordAndNewGameDealsAfterTheRatingAnswer()
     {
         Play.Boot(5f);
         // Today's reward draws are used up, so the result offers New Game.
@@ -112,7 +112,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J19WinChestDrawsFourCardsAndThePickedRewardIsGrantedAndSaved()
+    public void WinChestDrawsFourCardsAndThePickedRewardIsGrantedAndSaved()
     {
         Play.Boot(5f);
         int coins = Prefs.Instance.GetInt(Prefs.COIN);
@@ -129,7 +129,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J20DailyChallengeDealsTheDaysDealAndAWinRecordsTheDayTokenAndChest()
+    public void DailyChallengeDealsTheDaysDealAndAWinRecordsTheDayTokenAndChest()
     {
         Play.Boot(5f);
         DateTime today = DateTime.Today;
@@ -182,7 +182,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J21GameMenuReplaysDealsAndItsPurchasesReachBillingUnpaid()
+    public void GameMenuReplaysDealsAndItsPurchasesReachBillingUnpaid()
     {
         using (var log = new ConsoleLog())
         {
@@ -230,7 +230,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J22SettingsTakeEffectLeftHandAtOnceDrawThreeAndVegasOnTheNextDeal()
+    public void SettingsTakeEffectLeftHandAtOnceDrawThreeAndVegasOnTheNextDeal()
     {
         const string settings = "DialogCanvas/DialogSettings/";
         Play.Boot(5f);
@@ -253,7 +253,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J23ThemesAreBoughtWithCoinsAppliedToTheBoardAndDownloadedFromTheStore()
+    public void ThemesAreBoughtWithCoinsAppliedToTheBoardAndDownloadedFromTheStore()
     {
         const string pick = "DialogCanvas/DialogPickTheme";
         Play.Boot(5f);
@@ -322,7 +322,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J24CoinPacksReachBillingAndStayUnpaid()
+    public void CoinPacksReachBillingAndStayUnpaid()
     {
         using (var log = new ConsoleLog())
         {
@@ -349,7 +349,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J25TokenCoinPromptBuysOrAsksForFreePointsAndNeedsPermissionForThem()
+    public void TokenCoinPromptBuysOrAsksForFreePointsAndNeedsPermissionForThem()
     {
         const string prompt = "DialogCanvas/DialogTokenCoinPrompt";
         using (var log = new ConsoleLog())
@@ -382,7 +382,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J26UpdateCheckOffersANewerVersionAndOtherwiseSaysItIsTheLatest()
+    public void UpdateCheckOffersANewerVersionAndOtherwiseSaysItIsTheLatest()
     {
         using (var log = new ConsoleLog())
         {
@@ -402,7 +402,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void J27GoldFingerOpensOnFourQuickTapsAndItsDeadEndOffersTheMagicStick()
+    public void GoldFingerOpensOnFourQuickTapsAndItsDeadEndOffersTheMagicStick()
     {
         Play.Boot(5f);
         for (int i = 0; i < 3; i++)

@@ -56,7 +56,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J28ActivityConfigBringsItsBundleSummaryPromotionAndAnUnpaidBuyGrantsNothing()
+    public void ActivityConfigBringsItsBundleSummaryPromotionAndAnUnpaidBuyGrantsNothing()
     {
         using (var log = new ConsoleLog())
         {
@@ -84,7 +84,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J29AdsShowAtMostEvery30SecondsFollowDialogsGiveAVideoStickAndStopOnceRemoved()
+    public void AdsShowAtMostEvery30SecondsFollowDialogsGiveAVideoStickAndStopOnceRemoved()
     {
         using (var log = new ConsoleLog())
         {
@@ -146,7 +146,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J30StatisticsAndTrackingLinesReachTheHost()
+    public void StatisticsAndTrackingLinesReachTheHost()
     {
         using (var log = new ConsoleLog())
         {
@@ -169,7 +169,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J31SoundEffectsPlayOnlyWhileTheSettingIsOn()
+    public void SoundEffectsPlayOnlyWhileTheSettingIsOn()
     {
         Play.Boot(5f);
         SoundManager sound = Play.Find("SoundManager").GetComponent<SoundManager>();
@@ -193,7 +193,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J32RedDotsShowTheUnlockedBackdropUntilItsStoreIsOpened()
+    public void RedDotsShowTheUnlockedBackdropUntilItsStoreIsOpened()
     {
         Play.Boot(5f);
         Assert.Null(Play.Find("Canvas/MenuBarBottom/ButtonTheme/RedDot"));
@@ -222,7 +222,7 @@ public class ServiceTests
     [InlineData(SplineWalkerMode.Once, 3f)]
     [InlineData(SplineWalkerMode.Loop, 2.4f)]
     [InlineData(SplineWalkerMode.PingPong, 0.6f)]
-    public void J33SplineWalkerGoesOnceLoopsOrPingPongsAlongTheGameSpline(SplineWalkerMode mode, float x)
+    public void SplineWalkerGoesOnceLoopsOrPingPongsAlongTheGameSpline(SplineWalkerMode mode, float x)
     {
         Play.Boot(0f);
         BezierSpline spline = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/BezierSpline")).GetComponent<BezierSpline>();
@@ -242,7 +242,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J33ComponentsDecorateColourCountDownFollowFillGreyOutAndParse()
+    public void ComponentsDecorateColourCountDownFollowFillGreyOutAndParse()
     {
         using (var log = new ConsoleLog())
         {

@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void J1SplashLoadsTheGameSceneAfterTwoSeconds()
+    public void SplashLoadsTheGameSceneAfterTwoSeconds()
     {
         Play.Boot(1f);
         Assert.NotNull(Play.Find("SplashScreen"));
@@ -15,7 +15,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J2GameSceneStartsWithTheFirstDealAndAVersionAnswer()
+    public void GameSceneStartsWithTheFirstDealAndAVersionAnswer()
     {
         Play.Boot();
         string screen = Play.Look();
