@@ -12,7 +12,7 @@ public class FrameHintCard : MonoBehaviour {
 	public float voffset = 0;
 	public float height;
 
-	static public GameObject CreateGameObjectObject (List<GameObject> cardObjs) {
+	static public GameObject CreateFrameObject (List<GameObject> cardObjs) {
 		GameObject hintPrefab = Resources.Load<GameObject>("Prefabs/Effects/FrameHintCard");
 		FrameHintCard script = hintPrefab.GetComponent<FrameHintCard>();
 
@@ -49,11 +49,11 @@ public class FrameHintCard : MonoBehaviour {
 	public ActionRun CreateFadeInOutAction(int rounds, float dt = 0.8f){
 		SpriteRendererAlphaAccessor accessor = new SpriteRendererAlphaAccessor(GetComponent<SpriteRenderer>());
 		accessor.alpha = 0f;
-		ActionRun fadeToBlack = new ActionRunAlphaChangeTo(this, accessor, 1.0f, dt * 0.5f);
-		ActionRun fadeToTransperent = new ActionRunAlphaChangeTo(this, accessor, 0.0f, dt * 0.5f);
-		ActionRun seqI = new ActionRunSequence(this, fadeToBlack, fadeToTransperent);
+		ActionRun fadeIn = new ActionRunAlphaChangeTo(this, accessor, 1.0f, dt * 0.5f);
+		ActionRun fadeOut = new ActionRunAlphaChangeTo(this, accessor, 0.0f, dt * 0.5f);
+		ActionRun fadeInOut = new ActionRunSequence(this, fadeIn, fadeOut);
 
-		return new ActionRunRepeat(this, seqI, rounds);
+		return new ActionRunRepeat(this, fadeInOut, rounds);
 	}
 
 }

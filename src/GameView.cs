@@ -364,8 +364,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 		mMaxDrawCount = data.drawCount;
 		// Cards are cloned so that moves made in this view do not change the caller's data.
 		mCards = new List<CardModel>[System.Enum.GetValues(typeof(ContainerType)).Length][];
-		int len1 = System.Enum.GetValues(typeof(ContainerType)).Length;
-	    for (int i = 0; i < len1; i++) {
+		int containerCount = System.Enum.GetValues(typeof(ContainerType)).Length;
+	    for (int i = 0; i < containerCount; i++) {
 			List<CardModel>[] arr = data[(ContainerType)i];
 			mCards[i] = new List<CardModel>[arr.Length];
 			for (int j = 0; j < arr.Length; j++) {
@@ -447,13 +447,13 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			}
 		}
 		int doneCount = 0;
-		SoundManager.GetInstance().PlayAudio(1, "deal_cards", true);
+		SoundManager.GetInstance().PlayAudio(SoundManager.AUDIO_SOURCE_DEAL_CARDS, "deal_cards", true);
 		ActionRunCallFunc.CallFunc doneCallback = () => {
 			doneCount++;
 			// 28 is the size of a seven-column tableau dealt as 1+2+...+7. The round becomes
 			// Running only when every deal animation has reported back.
 			if (doneCount == 28) {
-				SoundManager.GetInstance().StopAudio(1);
+				SoundManager.GetInstance().StopAudio(SoundManager.AUDIO_SOURCE_DEAL_CARDS);
 				mCurrentState = State.Running;
 				FireEvent(EventType.DealCardEnd);
 				print("deal used time === " + (Time.realtimeSinceStartup - time));
@@ -758,7 +758,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			mHintObjects.Add(gameObject);
 		}
 		TakeUpCards(mHintObjects);
-		var hintCard = FrameHintCard.CreateGameObjectObject(mHintObjects);
+		var hintCard = FrameHintCard.CreateFrameObject(mHintObjects);
 		// The hint frame is attached to the bottom copy so that it follows the copy.
 		hintCard.transform.parent = mHintObjects[0].transform;
 
@@ -806,7 +806,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 		if (drawData.drawCount == 0) {
 			List<GameObject> cards = new List<GameObject>();
 			cards.Add(GetGameObjectAtColBase(new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FREE)));
-			var hintCard = FrameHintCard.CreateGameObjectObject(cards);
+			var hintCard = FrameHintCard.CreateFrameObject(cards);
 			mHintObjects.Add(hintCard);
 			mRunningHintAnimate = new ActionRunSequence(this, new ActionRun[] {
 				hintCard.GetComponent<FrameHintCard>().CreateFadeInOutAction(2, 0.8f),
@@ -832,7 +832,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			List<GameObject> drawCardObjects = new List<GameObject>();
 			drawCardObjects.Add(gameObject);
 			TakeUpCards(drawCardObjects);
-			var hintCard = FrameHintCard.CreateGameObjectObject(drawCardObjects);
+			var hintCard = FrameHintCard.CreateFrameObject(drawCardObjects);
 			hintCard.transform.parent = drawCardObjects[0].transform;
 			mHintObjects.Add(drawCardObjects[0]);
 			GameObject faceUpStair = GetGameObjectAtColBase(new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP));
@@ -875,7 +875,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 				}
 			});			
 		}
-		SoundManager.GetInstance().PlayAudio(6, "auto_move_fail");
+		SoundManager.GetInstance().PlayAudio(SoundManager.AUDIO_SOURCE_AUTO_MOVE_FAIL, "auto_move_fail");
 	}
 
 	public void CountDownAutoHint() {
@@ -1089,7 +1089,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			if (op != null) {
 				// Column 1 is FACE_UP. The move can be made directly only when the card is the top
 				// face-up card.
-				if (pos.col == 1 && pos.row == deck[pos.col].Count - 1) {
+				if (pos.col == (int)Deck.Col.FACE_UP && pos.row == deck[pos.col].Count - 1) {
 					return op;
 				}
 				return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : System.Math.Min(maxDrawCount, deck[0].Count)));
@@ -1099,7 +1099,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			CardPosition pos = GetCardPositionById(oprand);
 			Operation op = TryGenerateConcatOperation(pos, ContainerType.TABLEAU, 1);
 			if (op != null) {
-				if (pos.col == 1 && pos.row == deck[pos.col].Count - 1) {
+				if (pos.col == (int)Deck.Col.FACE_UP && pos.row == deck[pos.col].Count - 1) {
 					return op;
 				}
 				return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : System.Math.Min(maxDrawCount, deck[0].Count)));
@@ -1355,64 +1355,64 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 		// Get GameObject(s) to operate
 		int from;
 		int to;
-		int op;
+		int moveCount;
 		
 		if (isReversed) {
 			if (drawCount == 0) {
 				from = (int)Deck.Col.FREE;
 				to = (int)Deck.Col.FACE_UP;
 				// Undoing a recycle moves the whole stock back to the face-up pile.
-				op = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FREE)].Count;
+				moveCount = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FREE)].Count;
 			} else {
 				// revert a draw
 				from = (int)Deck.Col.FACE_UP;
 				to = (int)Deck.Col.FREE;
-				op = drawCount;
+				moveCount = drawCount;
 			}
 		} else {
 			if (drawCount == 0) {
 				from = (int)Deck.Col.FACE_UP;
 				to = (int)Deck.Col.FREE;
-				op = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP)].Count;
+				moveCount = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP)].Count;
 			} else {
 				// draw cards
 				from = (int)Deck.Col.FREE;
 				to = (int)Deck.Col.FACE_UP;
-				op = drawCount;
+				moveCount = drawCount;
 			}
 		}
 		List<GameObject> drawingGameObjList = GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, from, 0));
-		// The top op cards are taken and reversed. Drawing moves them one at a time off the top,
+		// The top moveCount cards are taken and reversed. Drawing moves them one at a time off the top,
 		// so their order flips. For example, stock [a,b,c] drawn by 3 gives face-up [.., c,b,a].
-		List<GameObject> drawObjList = drawingGameObjList.GetRange(drawingGameObjList.Count - op, op);
+		List<GameObject> drawObjList = drawingGameObjList.GetRange(drawingGameObjList.Count - moveCount, moveCount);
 		drawObjList.Reverse();
 
 		// Get CardModel(s)
 		List<CardModel> fromCol = mCards[(int)ContainerType.DECK][from];
 		List<CardModel> toCol = mCards[(int)ContainerType.DECK][to];
-		List<CardModel> movingCards = fromCol.GetRange(fromCol.Count - op, op);
+		List<CardModel> movingCards = fromCol.GetRange(fromCol.Count - moveCount, moveCount);
 		movingCards.Reverse();
 		toCol.AddRange(movingCards);
-		fromCol.RemoveRange(fromCol.Count - op, op);
+		fromCol.RemoveRange(fromCol.Count - moveCount, moveCount);
 
 		int cardCount = drawObjList.Count;
 		TakeUpCards(drawObjList);
 		// Possibly fix cards
 		if (drawCount > 0) {
-			int countT = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP)].Count;
+			int faceUpCount = this[new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP)].Count;
 			if (isReversed) {
 				FixCol(new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP),
-				Mathf.Max(0, countT - mFrontFacingCardAtDeckCount),
-				countT - 1);
+				Mathf.Max(0, faceUpCount - mFrontFacingCardAtDeckCount),
+				faceUpCount - 1);
 			} else {
 				FixCol(new ColumnPosition(ContainerType.DECK, (int)Deck.Col.FACE_UP),
-				Mathf.Max(0, countT - cardCount - mFrontFacingCardAtDeckCount),
-				countT - 1 - cardCount);
+				Mathf.Max(0, faceUpCount - cardCount - mFrontFacingCardAtDeckCount),
+				faceUpCount - 1 - cardCount);
 			}
 		}
 
 		ActionRun.StartCallback translateStart = (ActionRun action) => {
-			GameObject obj = ((Component)((ActionRunMoveTo)action).targetComponent).gameObject;
+			GameObject obj = ((ActionRunMoveTo)action).targetComponent.gameObject;
 			// Each card flips face when it starts moving. A draw turns the card up and a recycle
 			// turns it down.
 			obj.GetComponent<CardController>().frontShown = !obj.GetComponent<CardController>().frontShown;
@@ -1482,16 +1482,16 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 		int toContainerIndex;
 		if (isReversed) {
 			toContainerIndex = (int)fromPosition.containerType;
-			toColIndex = (int)fromPosition.col;
+			toColIndex = fromPosition.col;
 			fromContainerIndex = (int)toPosition.containerType;
-			fromColIndex = (int)toPosition.col;
+			fromColIndex = toPosition.col;
 			fromRowIndex = toPosition.row;
 		} else {
 			fromContainerIndex = (int)fromPosition.containerType;
-			fromColIndex = (int)fromPosition.col;
+			fromColIndex = fromPosition.col;
 			fromRowIndex = fromPosition.row;
 			toContainerIndex = (int)toPosition.containerType;
-			toColIndex = (int)toPosition.col;
+			toColIndex = toPosition.col;
 		}
 		// The objects are read before the model changes, so the rows still match the source
 		// column.
@@ -1705,7 +1705,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
 			// Test if this card is on top
 			if (moveOperation != null) {
-				if (position.col == 1 && position.row == deck[position.col].Count - 1) {
+				if (position.col == (int)Deck.Col.FACE_UP && position.row == deck[position.col].Count - 1) {
 					yield return moveOperation;
 				} else {
 					// The hint is a draw toward the card, not the move itself.
@@ -1719,7 +1719,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
 			// Test if this card is on top
 			if (moveOperation != null) {
-				if (position.col == 1 && position.row == deck[position.col].Count - 1) {
+				if (position.col == (int)Deck.Col.FACE_UP && position.row == deck[position.col].Count - 1) {
 					yield return moveOperation;
 				} else {
 					yield return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : System.Math.Min(maxDrawCount, deck[0].Count)));
@@ -1864,7 +1864,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			card.transform, new Vector3(xVel, yVel), accel, totalTime);
 		throwAction.doneCallback = (ActionRun a) => { card.SetActive(false);
 			ParticleSystem firework = GameObject.Instantiate(fireworkPrefab, card.transform.position, new Quaternion()).GetComponent<ParticleSystem>();
-			SoundManager.GetInstance().PlayAudio(6, "firework");
+			SoundManager.GetInstance().PlayAudio(SoundManager.AUDIO_SOURCE_CELEBRATE_FIREWORK, "firework");
 			Destroy(firework.gameObject, firework.main.duration + firework.main.startLifetime.constantMax);
 			mExplodedCardCount++;
 			// 52 is the full deck. CelebrateEnd fires only when every card has exploded, so it
