@@ -480,7 +480,7 @@ public class DialogGameResultController : DialogController
 
     public void OnClickButtonNewGame()
     {
-        AppUtils.SendHostMessage(4102, 0, 0);
+        AppUtils.SendHostMessage(GameConstants.MSG_SHOW_RATING_GUIDE, 0, 0);
     }
 
     public void OnClickButtonGetReward()

@@ -93,7 +93,7 @@ public class DialogPickThemeController : DialogController
     {
         if (!AppUtils.IsNetworkConnected())
         {
-            AppUtils.SendHostMessage(4103, 0, 0, "No network, connect your device to 3G or Wi-Fi");
+            AppUtils.SendHostMessage(GameConstants.MSG_SHOW_TOAST, 0, 0, "No network, connect your device to 3G or Wi-Fi");
             return;
         }
         GameObject prefab = DialogManager.Instance.LoadDialog("DialogDownloadProgress");

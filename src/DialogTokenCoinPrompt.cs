@@ -55,11 +55,11 @@ public class DialogTokenCoinPrompt : DialogController
         // sent.
         if (!mHasPermission)
         {
-            AppUtils.SendHostMessage(4103,0,0,"No permission to get GMAIL account, please enable it in Application Settings.");
+            AppUtils.SendHostMessage(GameConstants.MSG_SHOW_TOAST,0,0,"No permission to get GMAIL account, please enable it in Application Settings.");
             AppUtils.Upload101("solitaire_point_fail", string.Empty, "1", 1, true);
             return;
         }
-        AppUtils.SendHostMessage(4014, skuId, 0);
+        AppUtils.SendHostMessage(GameConstants.MSG_OPEN_INTEGRAL_WALL, skuId, 0);
         Dismiss();
         AppUtils.Upload101("solitaire_point_enter", string.Empty, "1", 1, true);
     }

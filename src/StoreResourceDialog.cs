@@ -202,7 +202,7 @@ public class StoreResourceDialog : DialogController {
 				isRefreshing = true;
 				refreshTime = Time.realtimeSinceStartup;
 			} else {
-				AppUtils.SendHostMessage(4103, 0, 0, "No network, connect your device to 3G or Wi-Fi");
+				AppUtils.SendHostMessage(GameConstants.MSG_SHOW_TOAST, 0, 0, "No network, connect your device to 3G or Wi-Fi");
 			}
 			AppUtils.Upload101WithEntrance ("solitaire_theme_refresh", string.Empty, "1");
 		}
@@ -217,7 +217,7 @@ public class StoreResourceDialog : DialogController {
 		if (data != null) {
 			ShowAllItems ();			
 		} else {
-			AppUtils.SendHostMessage(4103, 0, 0, "Connection failed, please try again later.");
+			AppUtils.SendHostMessage(GameConstants.MSG_SHOW_TOAST, 0, 0, "Connection failed, please try again later.");
 		}
 	}
 
@@ -303,7 +303,7 @@ public class StoreResourceDialog : DialogController {
 					CheckItemResrouceOfId(bean.id, itemsNew);
 				};
 		} else {
-			AppUtils.SendHostMessage(4103, 0, 0, "No network, connect your device to 3G or Wi-Fi");
+			AppUtils.SendHostMessage(GameConstants.MSG_SHOW_TOAST, 0, 0, "No network, connect your device to 3G or Wi-Fi");
 		}
 	}
 	/// <summary>
