@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Operation {
     /// <summary>
-    /// What data holds depends on the type; only the shown constructor fixes it as an object.
+    /// What data holds depends on the type; only the constructor fixes it as an object.
     /// </summary>
     public enum Type { CONCAT, CONCAT_REVEAL, DRAW };
     

@@ -85,7 +85,7 @@ public class Prefs {
     }
 
     /// <summary>
-    /// Never called from the shown code. It overwrites the values unconditionally and fires
+    /// Never called. It overwrites the values unconditionally and fires
     /// listeners.
     /// </summary>
     private void SetPreviousValues1() {
@@ -106,7 +106,7 @@ public class Prefs {
     }
 
     /// <summary>
-    /// Never called from the shown code. Unlike Init, it grants extra owned items and starts with
+    /// Never called. Unlike Init, it grants extra owned items and starts with
     /// two win tokens.
     /// </summary>
     private void SetPreviousValues2()
@@ -199,7 +199,7 @@ public class Prefs {
 
 
     /// <summary>
-    /// forceSetDefault is never set in the shown code, so an existing key is always kept.
+    /// forceSetDefault is never set, so an existing key is always kept.
     /// </summary>
     void SetDefaultValue<T>(string key, T value, Action<string, T> setter) {
         if (forceSetDefault || !PlayerPrefs.HasKey(key)) {
@@ -242,8 +242,8 @@ public class Prefs {
     /// <summary>
     /// Does not call OnValueChange, so listeners never hear about JSON writes.
     /// </summary>
-    public void SetJson(string key, JSONClass JSON) {
-        PlayerPrefs.SetString(key, JSON.ToString());
+    public void SetJson(string key, JSONClass json) {
+        PlayerPrefs.SetString(key, json.ToString());
     }
 
     public void SetString(string key, string value) {
