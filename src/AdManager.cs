@@ -220,8 +220,8 @@ public class AdManager : MonoBehaviour
         // Example: if the ad was shown at 100 s with an interval of 60, a call at 150 s does
         // nothing and a call at 160 s shows it; -1 means never shown. Ad removal is not checked
         // here.
-        bool condition = lastShownTime < 0 || Time.realtimeSinceStartup - lastShownTime >= interval;
-        if (condition && IsBelverioAdLoaded(entry))
+        bool intervalPassed = lastShownTime < 0 || Time.realtimeSinceStartup - lastShownTime >= interval;
+        if (intervalPassed && IsBelverioAdLoaded(entry))
         {
             ShowBelverioAd(entry, adCallback);
         }

@@ -59,11 +59,11 @@ public class BottomMenuBarController : MonoBehaviour
     }
 
 
-    private void OnBannerStateChanged(AdManager.BelverioAdState state, int arg2)
+    private void OnBannerStateChanged(AdManager.BelverioAdState state, int bannerHeightPixels)
     {
         if (state == AdManager.BelverioAdState.Shown)
         {
-            mBannerHeight = arg2 / mScaleFactor;
+            mBannerHeight = bannerHeightPixels / mScaleFactor;
 
             UpdatePosition();
         }

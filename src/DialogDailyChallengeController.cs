@@ -272,11 +272,11 @@ public class DialogDailyChallengeController : DialogController
         int upperBound = pointerIndex < 0 ? chestRequirements[chests.Length - 1] : chestRequirements[pointerIndex];
         // Example: value 4 lies between chests 3 and 5, so the fill is halfway between those
         // chests' bar positions.
-        float get = pointerIndex == -1 ? 1 : start + (end - start) * (value - lowerBound) / (upperBound - lowerBound);
+        float fill = pointerIndex == -1 ? 1 : start + (end - start) * (value - lowerBound) / (upperBound - lowerBound);
         if (animated)
-            StartCoroutine(InterpolateProgress(this.progressBar, this.progressBar.fillAmount, get, 0.5f, doneCallback));
+            StartCoroutine(InterpolateProgress(this.progressBar, this.progressBar.fillAmount, fill, 0.5f, doneCallback));
         else
-            this.progressBar.fillAmount = get;
+            this.progressBar.fillAmount = fill;
     }
 
     private IEnumerator InterpolateProgress(Image progressBar, float start, float end, float dt, Action doneCallback)
@@ -464,12 +464,12 @@ public class DialogDailyChallengeController : DialogController
         if (currentYear == year && currentMonth == month)
         {
             var selectedDay = new DateTime(year, month, day);
-            var todayItem = GetDayItem(day);
+            var dayItem = GetDayItem(day);
             DayItem selectedDayItem = null;
-            if (todayItem.state == DayItem.State.AVAILABLE)
+            if (dayItem.state == DayItem.State.AVAILABLE)
             {
-                SelectDayItem(todayItem.gameObject);
-                selectedDayItem = todayItem;
+                SelectDayItem(dayItem.gameObject);
+                selectedDayItem = dayItem;
             }
             else
             {
@@ -591,11 +591,11 @@ public class DialogDailyChallengeController : DialogController
     protected override void AnimateShow()
     {
         Vector3 pos = transform.position;
-        RectTransform r = GetComponent<RectTransform>();
-        float d = r.rect.width;
+        RectTransform rectTransform = GetComponent<RectTransform>();
+        float width = rectTransform.rect.width;
         // The dialog is shifted right by its own width, then slid back to its original position.
-        r.offsetMin = new Vector2(r.offsetMin.x + d, r.offsetMin.y);
-        r.offsetMax = new Vector2(r.offsetMax.x + d, r.offsetMax.y);
+        rectTransform.offsetMin = new Vector2(rectTransform.offsetMin.x + width, rectTransform.offsetMin.y);
+        rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x + width, rectTransform.offsetMax.y);
         animate = new ActionRunMoveTo(
             this,
             transform,
@@ -612,12 +612,12 @@ public class DialogDailyChallengeController : DialogController
 
     protected override void AnimateDismiss()
     {
-        RectTransform r = GetComponent<RectTransform>();
-        float d = r.rect.width;
-        Canvas c = GetComponentInParent<Canvas>();
+        RectTransform rectTransform = GetComponent<RectTransform>();
+        float width = rectTransform.rect.width;
+        Canvas canvas = GetComponentInParent<Canvas>();
         // Width is divided by pixels per unit to turn the canvas-space width into a world-space
         // move.
-        Vector3 to = new Vector3(transform.position.x + d / c.referencePixelsPerUnit, transform.position.y, transform.position.z);
+        Vector3 to = new Vector3(transform.position.x + width / canvas.referencePixelsPerUnit, transform.position.y, transform.position.z);
         animate = new ActionRunMoveTo(
             this,
             transform,

@@ -298,14 +298,14 @@ public class GameTheme : Observable{
 				// nothing is applied.
 				if(!string.IsNullOrEmpty(commonThemeResPath))
 				{
-					Sprite tureObj = Resources.Load<Sprite>(commonThemeResPath);
-					OnSpriteUpdate(tureObj);
+					Sprite sprite = Resources.Load<Sprite>(commonThemeResPath);
+					OnSpriteUpdate(sprite);
 				}
 			}
 			else
 			{
-				Sprite tureObj = GetAsset<Sprite>(childType);
-				OnSpriteUpdate(tureObj);
+				Sprite sprite = GetAsset<Sprite>(childType);
+				OnSpriteUpdate(sprite);
 			}
 		}
 		public abstract void OnSpriteUpdate(Sprite sprite);

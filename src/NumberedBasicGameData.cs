@@ -41,7 +41,7 @@ public class NumberedBasicGameData : BasicGameData
         {
             // Column i gets i + 1 cards, so 28 go to the tableau and the remaining 24 to the
             // single stock column.
-            for (int blankNumber = 0; blankNumber <= i; blankNumber++)
+            for (int row = 0; row <= i; row++)
             {
                 int pos = UnityEngine.Random.Range(0, cardCount);
                 tableau[i].Add(new CardModel(cardIds[pos], cardIds[pos], false));

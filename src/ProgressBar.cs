@@ -37,11 +37,10 @@ public class ProgressBar : MonoBehaviour
     /// </summary>
     Vector2 GetFillOffset()
     {
-        var sp = new Vector2()
+        return new Vector2()
         {
             x = progressBar.rectTransform.rect.width * progressBar.fillAmount - progressBar.rectTransform.rect.width * 0.5f,
         };
-        return sp;
     }
 
     public void ForceUpdateHeadPosition()

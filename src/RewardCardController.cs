@@ -128,17 +128,17 @@ public class RewardCardController : MonoBehaviour
 		{
 			// Randomly choose a non-owned item of this type
 			var data = ThemeStore.Instance.GetResourceData(RewardType2ThemeConfigType(reward.rewardType));
-			List<int> unseenItems = new List<int>();
+			List<int> unownedItems = new List<int>();
         	for (int i = 0; i < data.allList.Count; ++ i)
         	{
         	    if (data.allList[i].price > 0 && OwnedItems.GetInstance().GetOwnedCount(data.allList[i].id) == 0)
 				{
-					unseenItems.Add(data.allList[i].id);
+					unownedItems.Add(data.allList[i].id);
 				}
 			}
-			if (unseenItems.Count > 0)
+			if (unownedItems.Count > 0)
 			{
-				randVal = unseenItems[UnityEngine.Random.Range(0, unseenItems.Count)];
+				randVal = unownedItems[UnityEngine.Random.Range(0, unownedItems.Count)];
 				// Cloned so the shared table entry keeps its id of 0.
 				reward = reward.Clone() as Reward;
 				reward.rewardValue = randVal;

@@ -73,8 +73,7 @@ public class SoundManager : MonoBehaviour
     public AudioSource GetOrCreateAudioSource(int sourceId)
     {
         AudioSource audioSource;
-        bool foundSourceInIntern = mAudioSources.TryGetValue(sourceId, out audioSource);
-        if (!foundSourceInIntern)
+        if (!mAudioSources.TryGetValue(sourceId, out audioSource))
         {
             // create new one and put it to the queue
             // bug fix for Unity 4.3.3f1

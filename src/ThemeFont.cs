@@ -41,10 +41,10 @@ public class ThemeFont :  GameTheme.BaseChild{
 		TextAsset tf = GetAsset<TextAsset>(ThemeChildType.FontConfig);
 		// Each FontType name is a top-level key in the bundle's font config.json.
 		JSONClass json = JSON.Parse(tf.ToString())[fontType.ToString()].AsObject;
-		string tempColor = (string)json[JSON_KEY_COLOR];
-		string tempGradient = (string)json[JSON_KEY_GRADIENT];
-		string tempShadow = (string)json[JSON_KEY_SHADOW];
-		mFontName = (string)json[JSON_KEY_FONT];
+		string tempColor = json[JSON_KEY_COLOR];
+		string tempGradient = json[JSON_KEY_GRADIENT];
+		string tempShadow = json[JSON_KEY_SHADOW];
+		mFontName = json[JSON_KEY_FONT];
 		mFontSize = json[JSON_KEY_FONTSIZE].AsInt;
 		mFontColor = StringUtils.ParseStr2Color(tempColor);
 		mFont = GetAsset<Font>(ThemeChildType.Font);

@@ -79,7 +79,7 @@ public class ThemeLocalConfigReader
 		// Entries may be ranges with both ends included. For example, "1010001-1010003" expands to
 		// three ids.
 		string[] contents = content.Split(DATA_SPLITOR);
-		List<string> temp = new List<string>();
+		List<string> ids = new List<string>();
 		//中间可能有-号
 		foreach (string item in contents)
 		{
@@ -91,16 +91,16 @@ public class ThemeLocalConfigReader
 				
 				for (int i = 0; i <= (endId - startId); i++)
 				{
-					temp.Add((startId + i) + "");//起始索引加偏移
+					ids.Add((startId + i) + "");//起始索引加偏移
 				}
 				
 			}
 			else
 			{
-				temp.Add(item);
+				ids.Add(item);
 			}
 		}
-		return temp.ToArray();
+		return ids.ToArray();
 		
 	}
 	/// <summary>
@@ -125,7 +125,7 @@ public class ThemeLocalConfigReader
 	{
 		// Returns the unowned item with the smallest win requirement at or below the current win
 		// count, or null if none. On ties, the first in table order wins.
-		int win_count = Prefs.Instance.GetInt("win_count");
+		int playerWinCount = Prefs.Instance.GetInt("win_count");
 		JSONArray json = GetConfigJson();
 		JSONClass resultJson = null;
 		for (int i = 0; i < json.Count; i++)
@@ -137,13 +137,13 @@ public class ThemeLocalConfigReader
 			{
 				continue;
 			}
-			int winCount = json[i][CONFIG_KEY_WIN_COUNT].AsInt;
+			int requiredWinCount = json[i][CONFIG_KEY_WIN_COUNT].AsInt;
 			//win条件小于0 不参与
-			if (winCount < 0)
+			if (requiredWinCount < 0)
 			{	
 				continue;
 			}
-			if (win_count >= winCount)
+			if (playerWinCount >= requiredWinCount)
 			{
 				
 				//如果是首个进入win的则直接写入 否则对比 获取解锁win最小的
