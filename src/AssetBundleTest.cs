@@ -131,7 +131,7 @@ public class AssetBundleTest : MonoBehaviour
     public void GetThemeBeanList(string dataStr)
     {
         // AsObject views the parsed root node as a JSONClass.
-        JSONClass Data = (JSON.Parse(dataStr) as JSONNode).AsObject;
+        JSONClass Data = JSON.Parse(dataStr).AsObject;
         Debug.Log("[GetThemeBeanList] -> " + Data.ToString());
     }
 }

@@ -69,7 +69,7 @@ public class AssetBundleUtils
 
             // Only a 200 response records the id as downloaded. The id is appended without a
             // duplicate check, so a second download stores it twice.
-            if (responseCode == 200)
+            if (responseCode == WWWUtils.RESPONSE_CODE_SUCCESS)
             {
                 JSONClass downloadedAssetJson = Prefs.Instance.GetJson(AssetBundleUtils.KEY_DOWNLOADED_ASSET);
                 // On first use, indexing the missing "arr" key gives an array that is attached to
@@ -79,12 +79,12 @@ public class AssetBundleUtils
                 Prefs.Instance.SetJson(AssetBundleUtils.KEY_DOWNLOADED_ASSET, downloadedAssetJson);
                 Prefs.Instance.Save();
                 Debug.Log("[AssetBundleUtils] ->DownloadThemeAsset: current array:\n" + downloadedAssetJson.ToString());
-                AppUtils.Upload101(eventType, string.Empty, bean.id + string.Empty, 1, true);
+                AppUtils.Upload101(eventType, string.Empty, bean.id + string.Empty, StatCode.INNER_STORE_TAB_SUCCESS, true);
 
             }
             else
             {
-                AppUtils.Upload101(eventType, responseCode + string.Empty, bean.id + string.Empty, 0, true);
+                AppUtils.Upload101(eventType, responseCode + string.Empty, bean.id + string.Empty, StatCode.INNER_STORE_TAB_FAILURE, true);
             }
             if (completeCallback != null)
             {

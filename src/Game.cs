@@ -123,7 +123,7 @@ public class Game : MonoBehaviour
         {
             // Host setup, resources and configs run only for the first instance; the view wiring
             // below runs for every instance.
-            AppUtils.SendHostMessage(4400, 0, 0);
+            AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_NEW_VERSION_CONFIG, 0, 0);
             ResourceController.GetInstance();
             LoadAllConfigs();
             sInstance = this;
@@ -222,8 +222,7 @@ public class Game : MonoBehaviour
             ret.DealCards();
             for (int i = 0; n < capacity && i < historyGameData.Count; ++i)
             {
-                BasicGameData historyGameDataData = historyGameData[i];
-                if (ret.Equals(historyGameDataData))
+                if (ret.Equals(historyGameData[i]))
                 {
                     ret = null;
                     break;
@@ -463,10 +462,10 @@ public class Game : MonoBehaviour
             // The auto-hint countdown is restarted after the cancel so it counts from this action.
             gameView.CountDownAutoHint();
             gameView.UndoOperation();
-            soundManager.PlayAudio(1, "concat&draw");  // 播放撤销音效
+            soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_CONCAT, "concat&draw");  // 播放撤销音效
             AppUtils.Upload101WithTab("solitaire_undo", string.Empty, StatCode.GetTab(mode, scoringMethod, mLastInitGameData.drawCount));
             AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty, 4);
-            AppUtils.UACTrackEvent("solitaire_items_use", 3);
+            AppUtils.UACTrackEvent("solitaire_items_use", GameConstants.UAC_EVENT_ITEM_USE_COUNT);
         }
     }
 
@@ -483,8 +482,8 @@ public class Game : MonoBehaviour
                     // offered.
                     if (magicStickCount > 0 || !mHasWatchMagicStickVideo)
                     {
-                        GameObject asset2 = DialogManager.Instance.LoadDialog("DialogUseMagic");
-                        DialogUseMagicController scene = DialogManager.Instance.ShowDialog(asset2) as DialogUseMagicController;
+                        GameObject asset = DialogManager.Instance.LoadDialog("DialogUseMagic");
+                        DialogUseMagicController scene = DialogManager.Instance.ShowDialog(asset) as DialogUseMagicController;
                         scene.game = this;
                         if (magicStickCount > 0)
                         {
@@ -534,8 +533,8 @@ public class Game : MonoBehaviour
                     gameView.CancelAutoHint();
                     gameView.GiveHint();
                     gameView.CountDownAutoHint();
-                    soundManager.PlayAudio(1, "concat&draw"); // 播放提示音效
-                    AppUtils.UACTrackEvent("solitaire_items_use", 3);
+                    soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_CONCAT, "concat&draw"); // 播放提示音效
+                    AppUtils.UACTrackEvent("solitaire_items_use", GameConstants.UAC_EVENT_ITEM_USE_COUNT);
                 }
                 AppUtils.Upload101WithTab("solitaire_hint", string.Empty, StatCode.GetTab(mode, scoringMethod, mLastInitGameData.drawCount));
                 AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty, 3);
@@ -551,7 +550,7 @@ public class Game : MonoBehaviour
         magicStickCount--;
         gameView.UseMagicStick(false);
         UpdateButtonMagicStickState();
-        soundManager.PlayAudio(3, "magic_stick");  // 使用魔棒的音效
+        soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_MAGIC_STICK, "magic_stick");  // 使用魔棒的音效
         AppUtils.Upload101WithTab("solitaire_magic_use", string.Empty, StatCode.GetTab(mode, scoringMethod, mLastInitGameData.drawCount));
     }
 
@@ -582,7 +581,7 @@ public class Game : MonoBehaviour
     {
         if (currentState == State.RunningPlaying && !gameView.isRunningAnimate)
         {
-            soundManager.PlayAudio(6, "auto_collect", true);
+            soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_AUTO_COLLECT, "auto_collect", true);
             buttonAutoCollect.gameObject.SetActive(false);
             gameView.CancelAutoHint();
             gameView.AutoCollect();
@@ -651,12 +650,12 @@ public class Game : MonoBehaviour
                         // Collect sounds cycle score_collect_1 to score_collect_10 by the running
                         // counter; auto-collect plays its own looping sound, so these are skipped
                         // then.
-                        soundManager.PlayAudio(4, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
+                        soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_COLLECT, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
                     }
                 }
                 else
                 {
-                    soundManager.PlayAudio(1, "concat&draw");  // 正常移牌的音效
+                    soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_CONCAT, "concat&draw");  // 正常移牌的音效
                 }
                 break;
 
@@ -676,12 +675,12 @@ public class Game : MonoBehaviour
                     {
                         if (gameView.currentState != GameView.State.AutoCollecting)
                         {
-                            soundManager.PlayAudio(4, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
+                            soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_COLLECT, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
                         }
                     }
                     else
                     {
-                        soundManager.PlayAudio(1, "concat&draw");  // 正常移牌的音效
+                        soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_CONCAT, "concat&draw");  // 正常移牌的音效
                     }
                 }
 
@@ -733,7 +732,7 @@ public class Game : MonoBehaviour
 
                 UpdateMoveCount();
                 UpdateScoreOnMagicStickMove((CardPosition)data);
-                soundManager.PlayAudio(4, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
+                soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_COLLECT, "score_collect_" + (mIndexAudioCollect++ % 10 + 1).ToString());  // 收牌的音效
                 if (gameView.isFinished)
                 {
                     OnGameFinished();
@@ -767,7 +766,7 @@ public class Game : MonoBehaviour
                 {
                     ChangeState(State.RunningPlaying);
                 }
-                soundManager.PlayAudio(1, "concat&draw");  // 正常移牌的音效
+                soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_DRAW, "concat&draw");  // 正常移牌的音效
                 break;
 
             case GameView.EventType.DrawCardEnd:
@@ -833,7 +832,7 @@ public class Game : MonoBehaviour
 
             case State.RunningEnd:
                 buttonAutoCollect.gameObject.SetActive(false);
-                soundManager.StopAudio(6);
+                soundManager.StopAudio(SoundManager.AUDIO_SOURCE_AUTO_COLLECT);
                 StopTimer();
                 // Win statistics are sent before currentState changes; SummarizeScore uses the
                 // time already stopped.
@@ -911,10 +910,10 @@ public class Game : MonoBehaviour
                 if (mLastInitGameData is PresetTableauCardsGameData)
                 {
                     string tag = ((mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1).ToString();
-                    AppUtils.Upload101("solitaire_newplayer_round", string.Empty, tag, 1, true);
+                    AppUtils.Upload101("solitaire_newplayer_round", string.Empty, tag, StatCode.TAB_WIN_PRESET_GAME, true);
                 }
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win", 3);
+                AppUtils.UACTrackEvent("solitaire_game_win", GameConstants.UAC_EVENT_WIN_COUNT);
                 break;
             case Mode.DailyChallenge:
                 mIsNewBest = DialogGameResultController.IsNewBest(scoringMethod, score);
@@ -923,7 +922,7 @@ public class Game : MonoBehaviour
                     Prefs.Instance.SetInt(Prefs.GetBestScoreKey(scoringMethod), score);
                 }
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win", 3);
+                AppUtils.UACTrackEvent("solitaire_game_win", GameConstants.UAC_EVENT_WIN_COUNT);
                 break;
         }
     }
@@ -990,7 +989,7 @@ public class Game : MonoBehaviour
         if (mLastInitGameData is PresetTableauCardsGameData)
         {
             string tag = ((mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1).ToString();
-            AppUtils.Upload101("solitaire_newplayer_round", string.Empty, tag, 0, true);
+            AppUtils.Upload101("solitaire_newplayer_round", string.Empty, tag, StatCode.TAB_LOSE_PRESET_GAME, true);
         }
     }
 
@@ -1297,7 +1296,7 @@ public class Game : MonoBehaviour
         {
             scene.ShowDailyChallengeLayout();
         }
-        soundManager.PlayAudio(5, "btn_game&btn_settings");
+        soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_BUTTON_CLICKED_1, "btn_game&btn_settings");
         AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty, 1);
 
     }
@@ -1307,7 +1306,7 @@ public class Game : MonoBehaviour
         GameObject asset = DialogManager.Instance.LoadDialog("DialogPickTheme");
         DialogPickThemeController scene = DialogManager.Instance.ShowDialog(asset) as DialogPickThemeController;
         scene.GetComponent<DialogPickThemeController>().game = this;
-        soundManager.PlayAudio(5, "btn_game&btn_settings");
+        soundManager.PlayAudio(SoundManager.AUDIO_SOURCE_BUTTON_CLICKED_1, "btn_game&btn_settings");
         AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty, 2);
         Prefs.Instance.SetInt("unseen_new_theme_count", 0);
         Prefs.Instance.Save();
@@ -1331,7 +1330,7 @@ public class Game : MonoBehaviour
         // Pixels per world unit of the designed height; the new size fits the designed 1080 width
         // to the screen aspect. Example: on a 1080x2160 screen the size grows to 1.125 times, and
         // the camera moves down by the growth so the top edge stays put.
-        float ratioHeight = (float)designedHeightPixels / originSize / 2f;
+        float ratioHeight = designedHeightPixels / originSize / 2f;
         Camera.main.orthographicSize = designedWidthPixels / aspectRatio / ratioHeight / 2f;
         float delta = Camera.main.orthographicSize - originSize;
         Vector3 origPos = Camera.main.transform.position;
@@ -1343,7 +1342,7 @@ public class Game : MonoBehaviour
         Message message = Message.Obtain(msg);
         switch (message.what)
         {
-            case 4402:
+            case GameConstants.NOTIFY_TO_UNITY_NEW_VERSION_RESPONSE_RECEIVED:
 
                 JSONNode info = JSON.Parse(message.extra);
                 int currentVersion = message.arg1;
@@ -1362,7 +1361,7 @@ public class Game : MonoBehaviour
                     };
                     dialog.rightCallback = () =>
                     {
-                        AppUtils.SendHostMessage(4403, 0, 0, info["url"]);
+                        AppUtils.SendHostMessage(GameConstants.MSG_GOTO_DOWNLOAD, 0, 0, info["url"]);
                         dialog.Dismiss();
                     };
                 }

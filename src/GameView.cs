@@ -1307,7 +1307,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			mHistoryOperations.Clear();
 		}
 		if (!cheatWin) {
-			AppUtils.UACTrackEvent("solitaire_items_use", 3);
+			AppUtils.UACTrackEvent("solitaire_items_use", GameConstants.UAC_EVENT_ITEM_USE_COUNT);
 		}
 	}
 
