@@ -1087,8 +1087,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 			CardPosition pos = GetCardPositionById(oprand);
 			Operation op = TryGenerateConcatOperation(pos, ContainerType.FOUNDATION, 1);
 			if (op != null) {
-				// Column 1 is FACE_UP. The move can be made directly only when the card is the top
-				// face-up card.
+				// The move can be made directly only when the card is the top face-up card.
 				if (pos.col == (int)Deck.Col.FACE_UP && pos.row == deck[pos.col].Count - 1) {
 					return op;
 				}
